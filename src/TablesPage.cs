@@ -1228,7 +1228,6 @@ public class TablesPage : MonoBehaviour {
 			           + ";4," + time + ";5," + timeR + ";6," + timeGrap + ";7,"
 			           + timeHouse + ";8," + iDouble + ";9," + mizer); 
 		}
-		// gParams is built but never added to the form, so the settings are not sent.
 		WWWForm form = new WWWForm();
 		form.AddField("api", "stols");
 		form.AddField("func", "create");
@@ -1237,6 +1236,7 @@ public class TablesPage : MonoBehaviour {
 		form.AddField("tid", gameType);
 		form.AddField("cp", _numPlRandom);
 		form.AddField("chips", _betTxt.text);
+		form.AddField("params", gParams);
 		
 		WWW wwwRequest = new WWW(GlobalData.URL, form);
 		yield return wwwRequest;

@@ -34,8 +34,7 @@ public class TweenRotation360 : UITweener
 
 	void checkIfInitNeeded()
 	{
-		// A zero target means it has not been set yet. Because of this check, changing axis after
-		// the first update has no effect.
+		// A zero target means it has not been set yet. Begin clears it, so the axis it is given is used.
 		if (Mathf.Approximately(to.x, 0f) && Mathf.Approximately(to.y, 0f) && Mathf.Approximately(to.z, 0f))
 		{
 			if (axis == Axis.X)
@@ -58,6 +57,7 @@ public class TweenRotation360 : UITweener
 	{
 		TweenRotation360 comp = UITweener.Begin<TweenRotation360>(go, duration);
 		comp.axis = axis;
+		comp.to = Vector3.zero;
 		// A duration of zero or less jumps straight to the end pose and stops.
 		if (duration <= 0f)
 		{

@@ -111,6 +111,7 @@ public class UIScreenManager : MonoBehaviour
         // bonus check again.
         _bLooping = false;
         _isBonusChecking = false;
+        _mManager._myId = 0;
         _Messager.CheckMsgs(false);
         UIScreenMain.runtime.BonusPage.ClearDays();
 

@@ -32,6 +32,7 @@ public class VerticalSliderItem : MonoBehaviour
     private float _toX;
     private float _elapsed;
     private bool _toCentre;
+    private float _setX;
 
     public bool IsAnimating
     {
@@ -102,6 +103,7 @@ public class VerticalSliderItem : MonoBehaviour
         }
 
         _fromX = transform.localPosition.x;
+        _setX = _fromX;
         _elapsed = 0f;
         _isAnimating = true;
         // A card coming to the centre is lit as it starts, one leaving it is dimmed when it stops.
@@ -114,12 +116,19 @@ public class VerticalSliderItem : MonoBehaviour
         Vector3 pos = transform.localPosition;
         pos.x = x;
         transform.localPosition = pos;
+        _setX = x;
     }
 
     void Update()
     {
         if (!_isAnimating)
             return;
+        // A card placed from outside meanwhile (the slider's ToStart) stays there: its move ends.
+        if (!Mathf.Approximately(transform.localPosition.x, _setX))
+        {
+            _isAnimating = false;
+            return;
+        }
 
         _elapsed += Time.deltaTime;
         float t = Mathf.Clamp01(_elapsed / duration);

@@ -6,9 +6,13 @@
 //   drag <path> <dx> <dy>        SendMessage("OnDrag", Vector2)  move <path> <x> <y> [z]  sets localPosition
 //   key <KeyCode>                key held for one frame          gui <label>  answers that GUI.Button once
 //   hit <pathA> <pathB>          OnCollisionEnter on both        wait <seconds>  engine time passes
-//   show <path>                  the object, its widgets, its children (indented)
+//   show <path>                  the object, its widgets, its children (indented); the path may hold spaces
+//   set <path> <value>           UIScrollBar/UIToggle/UIPopupList/UIInput value (the path may hold spaces; the value is the last word)
+//   level <name>                 Application.LoadLevel(name); "Lobby" builds the started lobby's scene again
 //   log                          Debug lines since last time     plugins  what the plug-in stand-ins were asked
 //   quit                         OnApplicationQuit on the scene
+//   net <Method> [args…]         NetworkManager.Instance.<Method>(args) with callbacks logging "net <Method> -> <text>"; shows the slots
+//                                ("" = an empty text; net game_ss_type|game_ss_idnt <n> sets GlobalData's game as the callers do)
 // After each command one frame runs (show, log and plugins only read).
 //
 // Scene helpers for the scene builders (MobileScene.cs, PagesScene.cs), class `Scene` (internal static):
@@ -199,8 +203,11 @@ public class Host
         bool mobile = mode == "mobile";
         if (mobile) EngineHost.SetPlatform(RuntimePlatform.Android);
         Host h = new Host();
+        Func<GameObject> build = mobile ? (Func<GameObject>)MobileScene.Build : PagesScene.Build;
+        // The lobby's level: loading it again (objects kept by DontDestroyOnLoad stay) builds the scene anew.
+        EngineHost.Levels["Lobby"] = () => { Scene.Roots.RemoveAll(r => r == null); h.Root = build(); };
         EngineHost.BeginLoad();
-        h.Root = mobile ? MobileScene.Build() : PagesScene.Build();
+        h.Root = build();
         EngineHost.EndLoad();
         EngineHost.Step();
         h.Root.SendMessage("set_hash", hash + ";" + url);
@@ -221,7 +228,11 @@ public class Host
             Transform t = root.transform.Find(rel);
             if (t != null) return t.gameObject;
         }
-        return null;
+        // Under an object made later (a game prefab's clone): its inactive children too.
+        int slash = path.IndexOf('/');
+        GameObject top = slash > 0 ? GameObject.Find(path.Substring(0, slash)) : null;
+        Transform under = top != null ? top.transform.Find(path.Substring(slash + 1)) : null;
+        return under != null ? under.gameObject : null;
     }
 
     public string Execute(string line)
@@ -303,9 +314,24 @@ public class Host
             case "show":
             {
                 StringBuilder sb = new StringBuilder();
-                Show(Need(a1).transform, 0, sb);
+                Show(Need(rest == null ? a1 : a1 + " " + rest).transform, 0, sb);
                 return sb.ToString().TrimEnd('\n');
             }
+            case "set":
+            {
+                string all = a1 + " " + rest;
+                string path = all.Substring(0, all.LastIndexOf(' ')), v = all.Substring(all.LastIndexOf(' ') + 1);
+                GameObject go = Need(path);
+                if (go.GetComponent<UIScrollBar>() != null) go.GetComponent<UIScrollBar>().value = float.Parse(v, System.Globalization.CultureInfo.InvariantCulture);
+                else if (go.GetComponent<UIToggle>() != null) go.GetComponent<UIToggle>().value = bool.Parse(v);
+                else if (go.GetComponent<UIPopupList>() != null) go.GetComponent<UIPopupList>().value = v;
+                else if (go.GetComponent<UIInput>() != null) go.GetComponent<UIInput>().value = v;
+                else return "error: no value widget at '" + path + "'";
+                return path + " = " + v;
+            }
+            case "level":
+                Application.LoadLevel(a1);
+                return "loading level " + a1;
             case "log":
                 return Log();
             case "plugins":
@@ -326,6 +352,40 @@ public class Host
             case "quit":
                 EngineHost.Quit();
                 return "quit";
+            case "net":
+            {
+                // NetworkManager.Instance.<a1>(args); each callback logs "net <a1> -> <text>"; 0.1 s runs, then the slots show
+                int before = EngineHost.Log.Count;
+                NetworkManager.NewRequestEventHandler cb = (o, r) => Debug.Log("net " + a1 + " -> " + r.text);
+                NetworkManager.NewRequestObjectHandler cbTr = (o, r, tr) => Debug.Log("net " + a1 + " -> " + r.text);
+                FieldInfo global = typeof(GlobalData).GetField(a1 ?? string.Empty); // the callers' game: net game_ss_type 9, net game_ss_idnt 501
+                bool set;
+                object v = global == null ? null : Convert(rest ?? string.Empty, global.FieldType, false, out set);
+                if (global != null) { if (v != null) global.SetValue(null, v); return "GlobalData." + a1 + " = " + global.GetValue(null); }
+                foreach (MethodInfo m in typeof(NetworkManager).GetMethods().Where(x => x.Name == a1))
+                {
+                    ParameterInfo[] ps = m.GetParameters();
+                    ParameterInfo[] given = ps.Where(x => !typeof(Delegate).IsAssignableFrom(x.ParameterType)).ToArray();
+                    List<string> args = (rest ?? string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                    int text = Array.FindIndex(given, x => x.ParameterType == typeof(string)); // a text takes the extra words; "" = empty
+                    while (args.Count > given.Length && text >= 0 && text + 1 < args.Count) { args[text] += " " + args[text + 1]; args.RemoveAt(text + 1); }
+                    args = args.Select(x => x == "\"\"" ? "" : x).ToList();
+                    int n = given.Length;
+                    if (args.Count > n || args.Count < n - ps.Count(x => x.IsOptional)) continue;
+                    object[] values = new object[ps.Length];
+                    bool ok = true;
+                    for (int i = 0, k = 0; i < ps.Length && ok; i++)
+                        values[i] = ps[i].ParameterType == cb.GetType() ? cb : ps[i].ParameterType == cbTr.GetType() ? (object)cbTr : k < args.Count ? Convert(args[k++], ps[i].ParameterType, true, out ok) : ps[i].DefaultValue;
+                    if (!ok) continue;
+                    object ret = m.Invoke(NetworkManager.Instance, values);
+                    EngineHost.Run(0.1f);
+                    NetworkManager nm = NetworkManager.Instance;
+                    return string.Join("\n", new[] { "called NetworkManager." + a1 + "(" + rest + ")" + (m.ReturnType == typeof(void) ? "" : " = " + ret) }
+                        .Concat(EngineHost.Log.Skip(before).Where(l => l.StartsWith("net ")))) + "\n  random=" + nm.IsRunRandomGame() + " table=" + nm.IsTableGameType()
+                        + " checking=" + nm.IsGameChecking() + " timer=" + nm.GetTimerOfRandomGame() + " game=" + GlobalData.game_ss_type + "/" + GlobalData.game_ss_idnt;
+                }
+                return "error: no NetworkManager." + a1 + " taking these argument(s)";
+            }
             default:
                 return "unknown command: " + cmd;
         }

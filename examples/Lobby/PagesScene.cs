@@ -284,7 +284,7 @@ public static class PagesScene
         {
             GameObject seat = Btn(rnd, pl, tp, "OnClickGameAva", pl, rnd.transform);
             Scene.Tex(seat, "ava");
-            Scene.Child(seat, "select");
+            Scene.Child(seat, "select", false);     // the seat's mark: not chosen
         }
         Scene.Label(rnd, "Info", "Случайный соперник");
         Scene.Child(rnd, "imageFind", false);
@@ -362,14 +362,14 @@ public static class PagesScene
         GameObject row = Scene.Child(null, "tableItem");
         row.AddComponent<UISprite>();
         // A click selects the row by its current name ("count,tableId,gameId", set by TablesInfo);
-        // its button selects it and joins (JointToGame: sit, switch, or nothing on the own table).
-        EventDelegate.Add(row.AddComponent<UIButton>().onClick, new EventDelegate(SelectsRow(row.transform)));
+        // its button selects it and does what its text says: "Смотреть" watches (OnTableLookGame),
+        // otherwise it joins (JointToGame: sit, switch, or nothing on the own table).
+        EventDelegate.Add(row.AddComponent<UIButton>().onClick, new EventDelegate(RowCallback(row.transform, nameof(SelectRow))));
         Scene.Label(row, "txtNumTable");
         Scene.Label(row, "txtPlayers");
         GameObject btn = Scene.Child(row, "btn");
         UIButton bb = btn.AddComponent<UIButton>();
-        EventDelegate.Add(bb.onClick, new EventDelegate(SelectsRow(row.transform)));
-        EventDelegate.Add(bb.onClick, new EventDelegate(tp, "JointToGame"));
+        EventDelegate.Add(bb.onClick, new EventDelegate(RowCallback(row.transform, nameof(RowButton))));
         Scene.Label(btn, "txt");
         Scene.Label(row, "txtBet", "без ставки");
         Scene.Child(row, "icoBet", false);
@@ -449,6 +449,7 @@ public static class PagesScene
         TweenRotation tr = Scene.Tween<TweenRotation>(top.Gift);
         tr.from = new Vector3(0f, 0f, -10f);
         tr.to = new Vector3(0f, 0f, 10f);
+        tr.style = UITweener.Style.PingPong;   // a wobble: back and forth until StopGiftMoving disables it
         top.panelSuperBonus = Scene.Child(panel, "panelSuperBonus", false);
     }
 
@@ -549,15 +550,24 @@ public static class PagesScene
     // ---------------------------------------------------------------- helpers
     /// <summary>NGUI binds a click's argument to the row's name; here a callback bound to the row's
     /// transform, which Instantiate re-points to each copy, hands TablesPage the copy's name.</summary>
-    static EventDelegate.Callback SelectsRow(Transform row)
+    static EventDelegate.Callback RowCallback(Transform row, string method)
     {
         return (EventDelegate.Callback)System.Delegate.CreateDelegate(typeof(EventDelegate.Callback), row,
-            typeof(PagesScene).GetMethod(nameof(SelectRow), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static));
+            typeof(PagesScene).GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static));
     }
 
     static void SelectRow(Transform row)
     {
         TablesPage.Instance.SelectTable(row.name);
+    }
+
+    static void RowButton(Transform row)
+    {
+        SelectRow(row);
+        if (row.Find("btn/txt").GetComponent<UILabel>().text == "Смотреть")
+            TablesPage.Instance.OnTableLookGame();
+        else
+            TablesPage.Instance.JointToGame();
     }
 
     /// <summary>A child (or, with a null name, the object itself) with a UIButton whose onClick calls

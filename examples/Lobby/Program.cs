@@ -11,7 +11,7 @@ public static class Program
             Console.Error.WriteLine("usage: LobbyStart mobile|pages <api-url> <hash>");
             Console.Error.WriteLine("commands: click <path> [Method [arg]] | call <path> <Method> [arg] | type <path> <text> | submit <path>");
             Console.Error.WriteLine("          drag <path> <dx> <dy> | move <path> <x> <y> [z] | key <KeyCode> | gui <label> | hit <pathA> <nameB> | wait <seconds>");
-            Console.Error.WriteLine("          show <path> | log | plugins | quit");
+            Console.Error.WriteLine("          show <path> | set <path> <value> | level <name> | log | plugins | net <Method> [args] | quit");
             return 2;
         }
 

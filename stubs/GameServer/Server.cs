@@ -479,7 +479,9 @@ namespace GameServer
                     if (value < 0 || tid < 1 || tid > 20 || seats < 2 || seats > 4) return "error";
                     if (value > me.Energy) return "energy_low";
                     me.PendingStart = 0;
-                    return "ok," + N(s.CreateTable(me.Id, tid, seats, bet).Id);
+                    Table table = s.CreateTable(me.Id, tid, seats, bet);
+                    table.Params = Get(f, "params");
+                    return "ok," + N(table.Id);
                 }
                 case "add":
                 {

@@ -12,6 +12,10 @@ namespace UnityEngine
         public static bool Echo;
         public static bool QuitRequested;
         public static string LoadedLevel;
+        /// <summary>Levels the engine can load by name: Application.LoadLevel/LoadLevelAsync builds the
+        /// named level's scene (under BeginLoad/EndLoad) once the old scene's objects have gone. A name
+        /// not registered loads an empty level. Cleared by Reset.</summary>
+        public static readonly Dictionary<string, Action> Levels = new Dictionary<string, Action>();
 
         public static void Reset() => Engine.Reset();
         public static void BeginLoad() => Engine.loading++;
@@ -70,7 +74,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
         static readonly List<(Object obj, double due)> destroys = new List<(Object, double)>();
-        static readonly List<AsyncOperation> levelOps = new List<AsyncOperation>();
+        static readonly List<(AsyncOperation op, string level)> levelOps = new List<(AsyncOperation, string)>();
         internal static int loading;
         internal static double time;
         internal static float deltaTime = 0.02f;
@@ -93,6 +97,7 @@ namespace UnityEngine
             lock (EngineHost.Log) EngineHost.Log.Clear();
             EngineHost.QuitRequested = false;
             EngineHost.LoadedLevel = null;
+            EngineHost.Levels.Clear();
             Screen.ResetDefaults();
             Application._platform = RuntimePlatform.WindowsPlayer;
             UnityEngine.Analytics.Analytics.Events.Clear();
@@ -287,8 +292,18 @@ namespace UnityEngine
                 var due = destroys.FindAll(d => d.due <= time + 1e-5);
                 destroys.RemoveAll(d => d.due <= time + 1e-5);
                 foreach (var d in due) DestroyNow(d.obj);
-                foreach (var op in levelOps) op._done = true;
+                var loads = levelOps.ToArray();
                 levelOps.Clear();
+                foreach (var (op, level) in loads)
+                {
+                    if (EngineHost.Levels.TryGetValue(level, out Action build))
+                    {
+                        EngineHost.BeginLoad();
+                        try { build(); }
+                        finally { EngineHost.EndLoad(); }
+                    }
+                    op._done = true;
+                }
 
                 coroutines.RemoveAll(c => c.Over);
                 invokes.RemoveAll(i => i.cancelled);
@@ -358,7 +373,7 @@ namespace UnityEngine
             foreach (var go in objects.ToArray())
                 if (go.InScene && go.transform._parent == null && !go._keepOnLoad) ScheduleDestroy(go, 0f);
             var op = new AsyncOperation();
-            levelOps.Add(op);
+            levelOps.Add((op, name));
             return op;
         }
     }
