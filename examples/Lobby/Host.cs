@@ -34,7 +34,7 @@
 //   Scene.MainManagerPrefab()   -> prefab "MainManager" (tag "MainManager") with MainManager
 //   Scene.Network(parent)       -> "NetworkManager" (tag "NetworkManager") with NetworkManager (Scene.Prefab it for pages)
 //   Scene.Sounds(parent)        -> "SoundManager" with AudioSource + SoundManager (blank named clips)
-//   Scene.Logs(parent)          -> "LogsPage" with LogsPage: btnOnOffLogs (-> OnShowLogs), Log/TextList (UITextList), SimpleLog (GUIText)
+//   Scene.Logs(parent)          -> "LogsPage" with LogsPage: btnOnOffLogs (-> OnShowLogs), Log/back/TextList (UITextList), SimpleLog (GUIText)
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -175,7 +175,7 @@ internal static class Scene
         lp.trBtnOnOffLogs = Button(go, "btnOnOffLogs", lp, "OnShowLogs").transform;
         GameObject log = Child(go, "Log", false);
         lp.trLog = log.transform;
-        lp._textList = Add<UITextList>(log, "TextList");
+        lp._textList = Add<UITextList>(Child(log, "back", false), "TextList");
         lp._simpleLogText = Add<GUIText>(go, "SimpleLog");
         return lp;
     }

@@ -87,14 +87,14 @@ public static class PagesScene
         menu.PrefabNetworkManager = nmPrefab;
         menu._avaDefault = Scene.Blank();
 
-        BuildSound(root);
+        Scene.Sounds(root);
         BuildProfile(root);
         BuildMenu(root, menu);
         TablesPage tables = BuildTables(root);
         BuildPreload(root, menu, tables);
         BuildTop(root);
         BuildShopAndGifts(root);
-        BuildLogs(root);
+        Scene.Logs(root);
         return root;
     }
 
@@ -520,31 +520,6 @@ public static class PagesScene
         pp.panelProfile.AddComponent<UIPanel>();
         pp._uiAva = Scene.Tex(pp.panelProfile, "ava");
         return pp;
-    }
-
-    static void BuildSound(GameObject root)
-    {
-        GameObject go = Scene.Child(root, "SoundManager");
-        SoundManager sm = go.AddComponent<SoundManager>();
-        sm.source = go.AddComponent<AudioSource>();
-        sm.clickOn = Scene.Clip("clickOn");
-        sm.newMessage = Scene.Clip("newMessage");
-        sm.gameChoose = Scene.Clip("gameChoose");
-        sm.openWindow = Scene.Clip("openWindow");
-        sm.gameWin = Scene.Clip("gameWin");
-        sm.openList = Scene.Clip("openList");
-        sm.getBonus = Scene.Clip("getBonus");
-    }
-
-    static void BuildLogs(GameObject root)
-    {
-        LogsPage lp = Scene.Add<LogsPage>(root, "LogsPage");
-        GameObject btn = Btn(lp.gameObject, "btnOnOffLogs", lp, "OnShowLogs");
-        lp.trBtnOnOffLogs = btn.transform;
-        GameObject log = Scene.Child(lp.gameObject, "Log", false);
-        lp.trLog = log.transform;
-        lp._textList = Scene.Add<UITextList>(Scene.Child(log, "back", false), "TextList");
-        lp._simpleLogText = Scene.Add<GUIText>(lp.gameObject, "SimpleLog");
     }
 
     // ---------------------------------------------------------------- helpers
