@@ -29,8 +29,6 @@ public class EventDelegate
         this.parameters = parameters;
     }
 
-    public bool isValid => mCallback != null || (target != null && !string.IsNullOrEmpty(methodName));
-
     public bool Execute()
     {
         if (mCallback != null)
@@ -91,14 +89,6 @@ public class EventDelegate
         if (list == null) return null;
         EventDelegate del = new EventDelegate(callback);
         list.Clear();
-        list.Add(del);
-        return del;
-    }
-
-    public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot = false)
-    {
-        if (list == null) return null;
-        EventDelegate del = new EventDelegate(callback) { oneShot = oneShot };
         list.Add(del);
         return del;
     }

@@ -5,14 +5,11 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
     public struct Keyframe
     {
         public float time, value, inTangent, outTangent;
         public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
     }
 
     [Serializable]
@@ -20,29 +17,13 @@ namespace UnityEngine
     {
         readonly List<Keyframe> _keys = new List<Keyframe>();
         readonly List<bool> _auto = new List<bool>(); // tangents computed smooth from the neighbours
-        public WrapMode preWrapMode = WrapMode.ClampForever, postWrapMode = WrapMode.ClampForever;
 
         public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { foreach (var k in keys) Insert(k, false); }
 
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float s = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, s), new Keyframe(timeEnd, valueEnd, s, 0f));
-        }
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-            => new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-
-        public Keyframe[] keys
-        {
-            get => _keys.ToArray();
-            set { _keys.Clear(); _auto.Clear(); foreach (var k in value) Insert(k, false); }
-        }
         public int length => _keys.Count;
         public Keyframe this[int index] => _keys[index];
 
         public int AddKey(float time, float value) => Insert(new Keyframe(time, value), true);
-        public int AddKey(Keyframe key) => Insert(key, false);
 
         int Insert(Keyframe k, bool auto)
         {
@@ -90,8 +71,6 @@ namespace UnityEngine
     {
         internal readonly Dictionary<(string path, string property), AnimationCurve> _curves = new Dictionary<(string, string), AnimationCurve>();
         public WrapMode wrapMode = WrapMode.Default;
-        public bool legacy = true;
-        public float frameRate = 60f;
 
         public float length
         {
@@ -108,7 +87,6 @@ namespace UnityEngine
             var key = (relativePath ?? "", propertyName);
             if (curve == null) _curves.Remove(key); else _curves[key] = curve;
         }
-        public void ClearCurves() => _curves.Clear();
     }
 
     [Serializable]
@@ -123,10 +101,9 @@ namespace UnityEngine
         public bool enabled { get; set; }
         public WrapMode wrapMode { get; set; }
         public float length => clip.length;
-        public float normalizedTime { get => length > 0 ? time / length : 0f; set => time = value * length; }
     }
 
-    public sealed class Animation : Behaviour, IEnumerable<AnimationState>
+    public sealed class Animation : Behaviour
     {
         public AnimationClip clip;
         public bool playAutomatically = true;
@@ -137,11 +114,7 @@ namespace UnityEngine
         Dictionary<(Transform, string), float> _fadeFrom;
 
         public AnimationState this[string name] => _states.Find(s => s.name == name);
-        public IEnumerator<AnimationState> GetEnumerator() => _states.GetEnumerator();
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => _states.GetEnumerator();
-        public int GetClipCount() => _states.Count;
         public bool isPlaying => _playing != null;
-        public bool IsPlaying(string name) => _playing != null && _playing.name == name;
 
         public void AddClip(AnimationClip clip, string newName)
         {
@@ -150,14 +123,9 @@ namespace UnityEngine
             if (st != null) { st.clip = clip; return; }
             _states.Add(new AnimationState(clip, newName));
         }
-        public void RemoveClip(string name) { _states.RemoveAll(s => s.name == name); if (_playing != null && _playing.name == name) _playing = null; }
 
         public bool Play() => clip != null ? PlayState(StateFor(clip), 0f) : false;
-        public bool Play(string animation) => PlayState(this[animation], 0f);
-        public bool Play(string animation, PlayMode mode) => Play(animation);
-        public void CrossFade(string animation) => CrossFade(animation, 0.3f);
         public void CrossFade(string animation, float fadeLength) => PlayState(this[animation], fadeLength);
-        public void CrossFade(string animation, float fadeLength, PlayMode mode) => CrossFade(animation, fadeLength);
 
         AnimationState StateFor(AnimationClip c)
         {
@@ -191,14 +159,6 @@ namespace UnityEngine
             foreach (var s in _states) { s.enabled = false; s.time = 0f; }
             _playing = null;
         }
-        public void Stop(string name)
-        {
-            var s = this[name];
-            if (s == null) return;
-            s.enabled = false; s.time = 0f;
-            if (_playing == s) _playing = null;
-        }
-        public void Sample() { if (_playing != null) Sample(_playing, 1f); }
 
         internal override void EngineAwake()
         {

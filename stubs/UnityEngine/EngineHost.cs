@@ -64,15 +64,9 @@ namespace UnityEngine
 
     internal static class Engine
     {
-        internal sealed class PendingInvoke
-        {
-            public MonoBehaviour owner; public string method; public double due; public float repeat; public bool cancelled;
-        }
-
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Behaviour> behaviours = new List<Behaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
         static readonly List<(Object obj, double due)> destroys = new List<(Object, double)>();
         static readonly List<(AsyncOperation op, string level)> levelOps = new List<(AsyncOperation, string)>();
         internal static int loading;
@@ -90,7 +84,7 @@ namespace UnityEngine
                 go._destroyed = true;
                 foreach (var c in go._components) c._destroyed = true;
             }
-            objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); levelOps.Clear();
+            objects.Clear(); behaviours.Clear(); coroutines.Clear(); destroys.Clear(); levelOps.Clear();
             loading = 0; time = 0; frame = 0; fixedAcc = 0; deltaTime = 0.02f;
             Input._next.Clear(); Input._now.Clear();
             GUI._answers.Clear();
@@ -262,14 +256,6 @@ namespace UnityEngine
 
                 foreach (var b in behaviours.ToArray()) if (Running(b)) Call(b, "Update");
 
-                foreach (var inv in invokes.ToArray())
-                {
-                    if (inv.cancelled || inv.due > time + 1e-5) continue;
-                    if (inv.owner._destroyed) { inv.cancelled = true; continue; }
-                    if (inv.repeat > 0) inv.due += Math.Max(inv.repeat, 1e-4); else inv.cancelled = true;
-                    if (inv.owner._go.activeInHierarchy || inv.repeat <= 0) Messages.Call(inv.owner, inv.method, null, false, out _);
-                }
-
                 foreach (var c in coroutines.ToArray())
                 {
                     if (c.Over) continue;
@@ -306,7 +292,6 @@ namespace UnityEngine
                 }
 
                 coroutines.RemoveAll(c => c.Over);
-                invokes.RemoveAll(i => i.cancelled);
                 behaviours.RemoveAll(b => b._destroyed);
                 objects.RemoveAll(o => o._destroyed);
             }

@@ -19,12 +19,7 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool _)
         {
             this.name = name;
@@ -37,7 +32,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => !_destroyed && _activeSelf && (_transform._parent == null || _transform._parent.gameObject.activeInHierarchy);
-        [Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
         internal bool InScene => !_destroyed && !_transform.root.gameObject._prefab;
 
         public void SetActive(bool value)
@@ -47,8 +41,6 @@ namespace UnityEngine
             _activeSelf = value;
             Engine.HierarchyActivationChanged(this, was);
         }
-
-        public bool CompareTag(string t) => tag == t;
 
         internal void AttachComponent(Component c, bool runLifeCycle)
         {
@@ -82,21 +74,10 @@ namespace UnityEngine
             foreach (var c in _components) if (type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (var c in _components) if (c.GetType().Name == type) return c;
-            return null;
-        }
         public T[] GetComponents<T>()
         {
             var l = new List<T>();
             foreach (var c in _components) if (c is T t) l.Add(t);
-            return l.ToArray();
-        }
-        public Component[] GetComponents(Type type)
-        {
-            var l = new List<Component>();
-            foreach (var c in _components) if (type.IsInstanceOfType(c)) l.Add(c);
             return l.ToArray();
         }
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
@@ -112,57 +93,9 @@ namespace UnityEngine
             }
             return default;
         }
-        public Component GetComponentInChildren(Type type)
-        {
-            if (!activeInHierarchy) return null;
-            var own = GetComponent(type);
-            if (own != null) return own;
-            foreach (var ch in _transform._children)
-            {
-                var r = ch.gameObject.GetComponentInChildren(type);
-                if (r != null) return r;
-            }
-            return null;
-        }
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            var l = new List<T>();
-            CollectInChildren(l, includeInactive);
-            return l.ToArray();
-        }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
-        {
-            result.Clear();
-            CollectInChildren(result, includeInactive);
-        }
-        void CollectInChildren<T>(List<T> l, bool includeInactive)
-        {
-            if (!includeInactive && !activeInHierarchy) return;
-            foreach (var c in _components) if (c is T t) l.Add(t);
-            foreach (var ch in _transform._children) ch.gameObject.CollectInChildren(l, includeInactive);
-        }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = _transform; t != null; t = t._parent)
-            {
-                if (!t.gameObject.activeInHierarchy) continue;
-                var c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default;
-        }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var l = new List<T>();
-            for (var t = _transform; t != null; t = t._parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) l.AddRange(t.gameObject.GetComponents<T>());
-            return l.ToArray();
-        }
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
@@ -170,31 +103,6 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb && !mb._destroyed && Messages.Send(mb, methodName, value)) received = true;
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            for (var t = _transform; t != null; t = t._parent)
-                foreach (var c in t.gameObject._components.ToArray())
-                    if (c is MonoBehaviour mb && !mb._destroyed && Messages.Send(mb, methodName, value)) received = true;
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = Broadcast(methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
-        bool Broadcast(string methodName, object value)
-        {
-            if (!activeInHierarchy) return false;
-            bool received = false;
-            foreach (var c in _components.ToArray())
-                if (c is MonoBehaviour mb && !mb._destroyed && Messages.Send(mb, methodName, value)) received = true;
-            foreach (var ch in _transform._children.ToArray())
-                if (ch.gameObject.Broadcast(methodName, value)) received = true;
-            return received;
         }
 
         public static GameObject Find(string name)
@@ -222,7 +130,6 @@ namespace UnityEngine
             foreach (var go in Engine.SceneObjects(false)) if (go.tag == tag) return go;
             return null;
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             var l = new List<GameObject>();

@@ -13,31 +13,15 @@ namespace UnityEngine
         }
         static string Text(object message) => message == null ? "Null" : message.ToString();
         public static void Log(object message) => Write(Text(message));
-        public static void Log(object message, Object context) => Write(Text(message));
-        public static void LogFormat(string format, params object[] args) => Write(string.Format(format, args));
-        public static void LogWarning(object message) => Write("WARNING: " + Text(message));
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Write("ERROR: " + Text(message));
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => Write("ERROR: " + exception);
-        public static void LogException(Exception exception, Object context) => LogException(exception);
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) LogError("Assertion failed: " + Text(message)); }
     }
 
     public static class Time
     {
         public static float time => (float)Engine.time;
-        public static float timeSinceLevelLoad => (float)Engine.time;
         public static float deltaTime => Engine.deltaTime;
-        public static float unscaledDeltaTime => Engine.deltaTime;
-        public static float unscaledTime => (float)Engine.time;
-        public static float smoothDeltaTime => Engine.deltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount => Engine.frame;
-        public static float realtimeSinceStartup => (float)Engine.realClock.Elapsed.TotalSeconds;
     }
 
     public static class Input
@@ -46,14 +30,6 @@ namespace UnityEngine
         internal static readonly HashSet<KeyCode> _now = new HashSet<KeyCode>();
         public static bool GetKey(KeyCode key) => _now.Contains(key);
         public static bool GetKeyDown(KeyCode key) => _now.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => false;
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
-        public static Vector3 mousePosition => Vector3.zero;
-        public static bool anyKey => _now.Count > 0;
-        public static bool anyKeyDown => _now.Count > 0;
-        public static int touchCount => 0;
     }
 
     public enum KeyCode
@@ -81,7 +57,6 @@ namespace UnityEngine
         internal static int _width = 720, _height = 1280;
         public static int width => _width;
         public static int height => _height;
-        public static float dpi => 160f;
         static ScreenOrientation _orientation = ScreenOrientation.Portrait;
         // Turning the device to a landscape (or portrait) orientation swaps the sides like a phone does.
         public static ScreenOrientation orientation
@@ -99,13 +74,11 @@ namespace UnityEngine
         public static bool autorotateToPortraitUpsideDown { get; set; } = true;
         public static bool autorotateToLandscapeLeft { get; set; } = true;
         public static bool autorotateToLandscapeRight { get; set; } = true;
-        public static int sleepTimeout { get; set; }
-        public static bool fullScreen { get; set; }
         internal static void ResetDefaults()
         {
             _width = 720; _height = 1280;
             _orientation = ScreenOrientation.Portrait;
-            Time.fixedDeltaTime = 0.02f; Time.timeScale = 1f;
+            Time.fixedDeltaTime = 0.02f;
             autorotateToPortrait = autorotateToPortraitUpsideDown = autorotateToLandscapeLeft = autorotateToLandscapeRight = true;
         }
     }
@@ -120,15 +93,9 @@ namespace UnityEngine
     {
         internal static RuntimePlatform _platform = RuntimePlatform.WindowsPlayer;
         public static RuntimePlatform platform => _platform;
-        public static bool isEditor => _platform == RuntimePlatform.WindowsEditor || _platform == RuntimePlatform.OSXEditor || _platform == RuntimePlatform.LinuxEditor;
-        public static bool isMobilePlatform => _platform == RuntimePlatform.Android || _platform == RuntimePlatform.IPhonePlayer;
-        public static string loadedLevelName => EngineHost.LoadedLevel;
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static void Quit() => EngineHost.QuitRequested = true;
         public static void LoadLevel(string name) => Engine.LoadLevel(name);
         public static AsyncOperation LoadLevelAsync(string name) => Engine.LoadLevel(name);
-        public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
     }
 
     public static class GUI
@@ -141,7 +108,6 @@ namespace UnityEngine
             _answers.RemoveAt(i);
             return true;
         }
-        public static void Label(Rect position, string text) { }
     }
 
     public static class Random
@@ -149,87 +115,55 @@ namespace UnityEngine
         static System.Random _rng = new System.Random();
         public static int seed { set => _rng = new System.Random(value); }
         public static int Range(int min, int max) => max <= min ? min : _rng.Next(min, max);
-        public static float Range(float min, float max) => min + (float)_rng.NextDouble() * (max - min);
-        public static float value => (float)_rng.NextDouble();
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class AddComponentMenu : Attribute
     {
-        public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { }
+        public AddComponentMenu(string menuName) { }
     }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
         public Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
 
     public class GUIText : Behaviour
     {
         public string text = "";
-        public Color color = Color.white;
     }
 
     public class AudioClip : Object
     {
         public float length { get; set; }
-        public AudioClip() { }
         public AudioClip(string name, float length = 0f) { this.name = name; this.length = length; }
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-            => new AudioClip(name, frequency > 0 ? (float)lengthSamples / frequency : 0f);
     }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
-        public float pitch = 1f;
-        public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
         public readonly List<AudioClip> Played = new List<AudioClip>();
-        bool _playing;
-        double _endTime;
-        public bool isPlaying => _playing && (loop || Engine.time < _endTime);
-        public void Play() { Played.Add(clip); _playing = true; _endTime = Engine.time + (clip != null ? clip.length : 0f); }
+        public void Play() { Played.Add(clip); }
         public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
         public void PlayOneShot(AudioClip c, float volumeScale) { Played.Add(c); }
-        public void Stop() => _playing = false;
         internal override void EngineAwake() { if (playOnAwake && clip != null) Play(); }
-        public void Pause() => _playing = false;
     }
 
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
     }
-    public class BoxCollider : Collider
-    {
-        public Vector3 center;
-        public Vector3 size = Vector3.one;
-    }
+    public class BoxCollider : Collider { }
 
     public class Collision
     {
-        public Collision() { }
         internal Collision(GameObject other) { gameObject = other; }
         public GameObject gameObject { get; internal set; }
-        public Transform transform => gameObject != null ? gameObject.transform : null;
-        public Collider collider => gameObject != null ? gameObject.GetComponent<Collider>() : null;
     }
 }
 
@@ -240,11 +174,6 @@ namespace UnityEngine.Analytics
     public static class Analytics
     {
         public static readonly List<(string name, IDictionary<string, object> data)> Events = new List<(string, IDictionary<string, object>)>();
-        public static AnalyticsResult CustomEvent(string customEventName)
-        {
-            Events.Add((customEventName, null));
-            return AnalyticsResult.Ok;
-        }
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             Events.Add((customEventName, eventData != null ? new Dictionary<string, object>(eventData) : null));

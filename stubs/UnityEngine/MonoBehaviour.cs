@@ -13,15 +13,11 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public class AsyncOperation : YieldInstruction
     {
         internal bool _done;
         public bool isDone => _done;
-        public float progress => _done ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -61,7 +57,6 @@ namespace UnityEngine
             var routine = (IEnumerator)m.Invoke(m.IsStatic ? null : this, args);
             return StartCoroutineNamed(routine, methodName);
         }
-        [Obsolete] public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
 
         Coroutine StartCoroutineNamed(IEnumerator routine, string name)
         {
@@ -81,25 +76,10 @@ namespace UnityEngine
         {
             foreach (var c in Engine.coroutines) if (c._owner == this && c._methodName == methodName) c._stopped = true;
         }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in Engine.coroutines) if (c._owner == this && c._routine == routine) c._stopped = true;
-        }
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine._owner == this) routine._stopped = true;
-        }
         public void StopAllCoroutines()
         {
             foreach (var c in Engine.coroutines) if (c._owner == this) c._stopped = true;
         }
 
-        public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.PendingInvoke { owner = this, method = methodName, due = Engine.time + time, repeat = -1 });
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.invokes.Add(new Engine.PendingInvoke { owner = this, method = methodName, due = Engine.time + time, repeat = repeatRate });
-        public void CancelInvoke() { foreach (var i in Engine.invokes) if (i.owner == this) i.cancelled = true; }
-        public void CancelInvoke(string methodName) { foreach (var i in Engine.invokes) if (i.owner == this && i.method == methodName) i.cancelled = true; }
-        public bool IsInvoking(string methodName) => Engine.invokes.Exists(i => i.owner == this && i.method == methodName && !i.cancelled);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

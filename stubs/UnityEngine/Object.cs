@@ -15,7 +15,6 @@ namespace UnityEngine
         internal bool _destroyed;
 
         public virtual string name { get => _name; set => _name = value; }
-        public int GetInstanceID() => _instanceId;
         internal Object CloneShallow() { var o = (Object)MemberwiseClone(); o._instanceId = ++_nextId; return o; }
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
@@ -31,12 +30,7 @@ namespace UnityEngine
         public override bool Equals(object other) => other == null ? _destroyed : ReferenceEquals(this, other);
         public override int GetHashCode() => _instanceId;
 
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, default, default);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, default, default);
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, default, default);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, default, default);
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t)
@@ -44,32 +38,12 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             Engine.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
             if (go != null) go.transform.root.gameObject._keepOnLoad = true;
         }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (var o in Engine.SceneObjects(true))
-            {
-                if (o is T t) return t;
-                foreach (var c in o._components) if (c is T tc) return tc;
-            }
-            return null;
-        }
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var list = new List<T>();
-            foreach (var o in Engine.SceneObjects(true))
-            {
-                if (o is T t) list.Add(t);
-                foreach (var c in o._components) if (c is T tc) list.Add(tc);
-            }
-            return list.ToArray();
-        }
     }
 
     // Deep copy of a game object tree (or of a component's object) the way Instantiate does it.

@@ -4,33 +4,24 @@ using StbImageSharp;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-
     public class Texture : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
+        public virtual int width { get; }
+        public virtual int height { get; }
     }
 
     public class Texture2D : Texture
     {
         int _w, _h;
         Color[] _pixels;
-        public TextureFormat format { get; private set; }
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+        public Texture2D(int width, int height)
         {
-            this.format = format;
             Resize(width, height);
         }
 
-        public override int width { get => _w; set { } }
-        public override int height { get => _h; set { } }
+        public override int width => _w;
+        public override int height => _h;
 
         public bool Resize(int width, int height)
         {
@@ -47,20 +38,7 @@ namespace UnityEngine
             if (colors == null || colors.Length != _pixels.Length) throw new ArgumentException("Array size must be at least width*height");
             Array.Copy(colors, _pixels, _pixels.Length);
         }
-        public Color GetPixel(int x, int y)
-        {
-            if (_w == 0 || _h == 0) return Color.clear;
-            x = Math.Max(0, Math.Min(_w - 1, x)); y = Math.Max(0, Math.Min(_h - 1, y));
-            return _pixels[y * _w + x];
-        }
-        public void SetPixel(int x, int y, Color c)
-        {
-            if (x < 0 || y < 0 || x >= _w || y >= _h) return;
-            _pixels[y * _w + x] = c;
-        }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         // Decodes PNG/JPG bytes into this texture (size changes to the image's); false if they are no image.
         public bool LoadImage(byte[] data)

@@ -15,7 +15,6 @@ namespace UnityEngine
         public WWWForm() { }
         public void AddField(string fieldName, string value) => _fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
         public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
         public byte[] data
         {
             get
@@ -41,7 +40,6 @@ namespace UnityEngine
         volatile bool _done;
         byte[] _bytes = new byte[0];
         string _error;
-        Dictionary<string, string> _headers = new Dictionary<string, string>();
 
         public WWW(string url) : this(url, (byte[])null) { }
         public WWW(string url, WWWForm form) : this(url, form?.data ?? new byte[0]) { }
@@ -67,11 +65,6 @@ namespace UnityEngine
                 using (resp)
                 {
                     _bytes = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                    var h = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                    foreach (var kv in resp.Headers) h[kv.Key.ToUpperInvariant()] = string.Join(", ", kv.Value);
-                    foreach (var kv in resp.Content.Headers) h[kv.Key.ToUpperInvariant()] = string.Join(", ", kv.Value);
-                    h["STATUS"] = "HTTP/1.1 " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
-                    _headers = h;
                     if ((int)resp.StatusCode >= 400) _error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
                 }
             }
@@ -86,14 +79,8 @@ namespace UnityEngine
             try { _task.Wait(timeout); } catch (AggregateException) { }
         }
 
-        public string url => _url;
         public bool isDone => _done;
-        public float progress => _done ? 1f : 0f;
-        public float uploadProgress => _done ? 1f : 0f;
         public string error => _done ? _error : null;
-        public byte[] bytes => _done ? _bytes : new byte[0];
-        public int bytesDownloaded => _done ? _bytes.Length : 0;
-        public Dictionary<string, string> responseHeaders => _done ? _headers : new Dictionary<string, string>();
         public string text
         {
             get
@@ -103,10 +90,6 @@ namespace UnityEngine
                 int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
                 return Encoding.UTF8.GetString(b, skip, b.Length - skip);
             }
-        }
-        public Texture2D texture
-        {
-            get { var t = new Texture2D(2, 2); LoadImageIntoTexture(t); return t; }
         }
         public void LoadImageIntoTexture(Texture2D tex)
         {
@@ -118,8 +101,5 @@ namespace UnityEngine
         {
             if (!_done) _cts.Cancel();
         }
-
-        public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
-        public static string UnEscapeURL(string s) => WebUtility.UrlDecode(s);
     }
 }
