@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's MonoBehaviour: coroutines, Invoke and the yield instructions.
+// Stand-in for the Unity engine's MonoBehaviour: coroutines and the yield instructions.
 using System;
 using System.Collections;
 using System.Collections.Generic;
