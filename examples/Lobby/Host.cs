@@ -28,7 +28,7 @@
 //                                                    (disabled) in tweens_showHide
 //   Scene.Tween<T>(go, duration = 0.3f)           -> T : UITweener added disabled (not playing)
 //   Scene.Button(parent, name, Action onClick)    -> GameObject with UIButton whose onClick runs the action
-//   Scene.Button(parent, name, target, "Method", args...) -> UIButton whose onClick names target.Method (as NGUI wires it)
+//   Scene.Button(parent, name, target, "Method", args...) -> UIButton whose onClick names target.Method (as NGUI wires it; name null = on parent)
 //   Scene.Path(go)                                -> "Root/a/b" path of an object
 // Parts both lobbies hold (use them, don't rebuild them):
 //   Scene.MainManagerPrefab()   -> prefab "MainManager" (tag "MainManager") with MainManager
@@ -130,8 +130,8 @@ internal static class Scene
     /// <summary>A button wired as the scene wires it: the handler named on the widget.</summary>
     public static GameObject Button(GameObject parent, string name, MonoBehaviour target, string method, params object[] args)
     {
-        GameObject go = Child(parent, name);
-        go.AddComponent<UIButton>().onClick.Add(new EventDelegate(target, method, args));
+        GameObject go = name == null ? parent : Child(parent, name);
+        (go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>()).onClick.Add(new EventDelegate(target, method, args));
         return go;
     }
 

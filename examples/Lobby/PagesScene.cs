@@ -102,7 +102,7 @@ public static class PagesScene
     static void BuildMenu(GameObject root, MainMenuPage menu)
     {
         GameObject back = Scene.Child(root, "back");
-        Btn(back, "btnQuest", menu, "OpenHelp");
+        Scene.Button(back, "btnQuest", menu, "OpenHelp");
         Scene.Child(back, "btnCallToAdmin");
 
         GameObject up = Scene.Child(root, "panelUp");
@@ -121,11 +121,11 @@ public static class PagesScene
         GameObject game = Scene.Child(root, "panelGame");
         game.AddComponent<UIPanel>();
         menu._listGames = game;
-        menu._btnCardGame = Btn(game, "btnCardGame", menu, "ShowCardsGame");
+        menu._btnCardGame = Scene.Button(game, "btnCardGame", menu, "ShowCardsGame");
         menu._btnCardGame.AddComponent<UISprite>().spriteName = "tabCards";
         menu._txtPlsCards = Scene.Label(menu._btnCardGame, "txtPls", "0");
         menu.selCardGame = Scene.Child(game, "selCardGame");
-        menu._btnTableGame = Btn(game, "btnTableGame", menu, "ShowTableGame");
+        menu._btnTableGame = Scene.Button(game, "btnTableGame", menu, "ShowTableGame");
         menu._btnTableGame.AddComponent<UISprite>().spriteName = "tabTables";
         menu._txtPlsDesc = Scene.Label(menu._btnTableGame, "txtPls", "0");
         menu.selTableGame = Scene.Child(game, "selTableGame");
@@ -141,11 +141,11 @@ public static class PagesScene
         // Help and rules panels slide in from above; their tweens end in the Finish… handlers.
         menu._modalHelp = Scene.Child(root, "modalHelp", false);
         Tween<TweenPosition>(menu._modalHelp, menu, "FinishTweenPosHelp");
-        Btn(menu._modalHelp, "btnClose", menu, "ClothHelp");
+        Scene.Button(menu._modalHelp, "btnClose", menu, "ClothHelp");
 
         menu._modalRules = Scene.Child(root, "modalRules", false);
         Tween<TweenPosition>(menu._modalRules, menu, "FinishTweenPosRules");
-        Btn(menu._modalRules, "btnClose", menu, "ClothRules");
+        Scene.Button(menu._modalRules, "btnClose", menu, "ClothRules");
         GameObject rules = Scene.Child(menu._modalRules, "Games");
         foreach (Tile t in Board) RulesChild(rules, t);
         foreach (Tile t in Cards) RulesChild(rules, t);
@@ -157,7 +157,7 @@ public static class PagesScene
         foreach (Tile t in tiles)
         {
             string id = t.type.ToString();
-            GameObject tile = Btn(parent, id, menu, "OnClickGame", id);
+            GameObject tile = Scene.Button(parent, id, menu, "OnClickGame", id);
             tile.AddComponent<UISprite>().spriteName = t.sprite;
             TweenScale ts = Scene.Tween<TweenScale>(tile);
             ts.from = new Vector3(0.8f, 0.8f, 1f);
@@ -196,12 +196,12 @@ public static class PagesScene
         pre.imgGameType = img.transform;
         pre.trLevels = Levels(panel).transform;
 
-        Btn(panel, "btnExit", menu, "OnClickExit");
-        Btn(panel, "btnGamesList", menu, "ShowGamesList");
-        Btn(panel, "btnRules", menu, "OpenRules");
-        Btn(panel, "btnRandom", tables, "OpenRandomTab");
-        Btn(panel, "btnTables", tables, "OpenTables");
-        Btn(panel, "btnTurnaments", tables, "OpenTournamentTab");
+        Scene.Button(panel, "btnExit", menu, "OnClickExit");
+        Scene.Button(panel, "btnGamesList", menu, "ShowGamesList");
+        Scene.Button(panel, "btnRules", menu, "OpenRules");
+        Scene.Button(panel, "btnRandom", tables, "OpenRandomTab");
+        Scene.Button(panel, "btnTables", tables, "OpenTables");
+        Scene.Button(panel, "btnTurnaments", tables, "OpenTournamentTab");
         // btnTops is wired in BuildTop (TopPage.ShowTop).
     }
 
@@ -233,23 +233,23 @@ public static class PagesScene
         Scene.Label(img, "txtType");
         Scene.Label(img, "playersTXT");
         Levels(backUp);
-        Btn(backUp, "btnClose", tp, "CloseTable");
+        Scene.Button(backUp, "btnClose", tp, "CloseTable");
 
         // Tab icons: a click opens the tab named after the icon; the tab's icon hides while open.
-        tp.ico01 = Btn(panel, "ico01", tp, "OpenTab", "ico01");
-        tp.ico02 = Btn(panel, "ico02", tp, "OpenTab", "ico02");
-        tp.ico03 = Btn(panel, "ico03", tp, "OpenTab", "ico03");
-        tp.ico04 = Btn(panel, "ico04", tp, "OpenTab", "ico04");
+        tp.ico01 = Scene.Button(panel, "ico01", tp, "OpenTab", "ico01");
+        tp.ico02 = Scene.Button(panel, "ico02", tp, "OpenTab", "ico02");
+        tp.ico03 = Scene.Button(panel, "ico03", tp, "OpenTab", "ico03");
+        tp.ico04 = Scene.Button(panel, "ico04", tp, "OpenTab", "ico04");
         tp.tab01 = Scene.Child(panel, "tab01", false);
         tp.tab02 = Scene.Child(panel, "tab02", false);
         tp.tab03 = Scene.Child(panel, "tab03", false);
         tp.tab04 = Scene.Child(panel, "tab04", false);
 
         // Table list tab.
-        Btn(tp.tab02, "btnNewTable", tp, "NewTable");
-        Btn(tp.tab02, "btnCancel", tp, "ExitFromMyTable").SetActive(false);
-        Btn(tp.tab02, "btnJoin", tp, "JointToGame");
-        Btn(tp.tab02, "btnLook", tp, "OnTableLookGame");
+        Scene.Button(tp.tab02, "btnNewTable", tp, "NewTable");
+        Scene.Button(tp.tab02, "btnCancel", tp, "ExitFromMyTable").SetActive(false);
+        Scene.Button(tp.tab02, "btnJoin", tp, "JointToGame");
+        Scene.Button(tp.tab02, "btnLook", tp, "OnTableLookGame");
         GameObject list = Scene.Child(Scene.Child(tp.tab02, "backTables"), "panelScrollTables");
         list.AddComponent<BoxCollider>();
         tp._tableScroll = list.AddComponent<UIScrollView>();
@@ -263,14 +263,14 @@ public static class PagesScene
         tour.panelEveryWeek = Scene.Child(tour.gameObject, "panelEveryWeek", false);
         tp.imgTourn = Scene.Child(root, "imgTourn", false);
         Tween<TweenPosition>(tp.imgTourn, tp, "TweenPosFinish");
-        Btn(tp.imgTourn, "btnClose", tp, "ClothTournament");
-        Btn(tour.panelEveryWeek, "btnTournInfo", tp, "OpenTournamentImg");
+        Scene.Button(tp.imgTourn, "btnClose", tp, "ClothTournament");
+        Scene.Button(tour.panelEveryWeek, "btnTournInfo", tp, "OpenTournamentImg");
 
         // New game / new table form: the seat panel, the bet and the 15 settings blocks.
         GameObject tabNew = Scene.Child(panel, "tabNewGame", false);
         tp.tabNewGame = tabNew.transform;
-        Btn(tabNew, "btnRun", tp, "RunRandomGame");
-        Btn(tabNew, "btnCansel", tp, "CanselRandomGame").SetActive(false);
+        Scene.Button(tabNew, "btnRun", tp, "RunRandomGame");
+        Scene.Button(tabNew, "btnCansel", tp, "CanselRandomGame").SetActive(false);
 
         GameObject rnd = Scene.Child(tabNew, "randomGame");
         tp.randomGame = rnd.transform;
@@ -282,7 +282,7 @@ public static class PagesScene
         Scene.Child(rnd, "imageVS");
         foreach (string pl in new[] { "Pl_02", "Pl_03", "Pl_04" })
         {
-            GameObject seat = Btn(rnd, pl, tp, "OnClickGameAva", pl, rnd.transform);
+            GameObject seat = Scene.Button(rnd, pl, tp, "OnClickGameAva", pl, rnd.transform);
             Scene.Tex(seat, "ava");
             Scene.Child(seat, "select", false);     // the seat's mark: not chosen
         }
@@ -319,7 +319,7 @@ public static class PagesScene
         GameObject noEnergy = Scene.Child(panel, "noEnergy", false);
         tp.trNoEnergy = noEnergy.transform;
         tp._txtFishkaFree = Scene.Label(noEnergy, "txtFishkaFree");
-        Btn(noEnergy, "btnClose", tp, "CloseNoEnergy");
+        Scene.Button(noEnergy, "btnClose", tp, "CloseNoEnergy");
         tp.PanelProAccBuy = Scene.Child(panel, "PanelProAccBuy", false);
         return tp;
     }
@@ -331,7 +331,7 @@ public static class PagesScene
         bs.from = new Vector3(0.8f, 0.8f, 1f);
         bs.to = Vector3.one;
         GameObject conv = Scene.Child(block, "btnConventions");
-        Btn(conv, null, tp, "Convention", conv.transform);
+        Scene.Button(conv, null, tp, "Convention", conv.transform);
         Scene.Child(conv, "ico");
         // The block's settings start collapsed (scale y 0, hidden); Convention expands them.
         GameObject back = Scene.Child(conv, "back", false);
@@ -392,20 +392,20 @@ public static class PagesScene
         panel.AddComponent<UIPanel>();
         top.Panel = panel;
         Tween<TweenPosition>(panel, top, "TweenPosFinish");
-        Btn(panel, "btnClose", top, "Close");
-        Btn(root.transform.Find("panelPreload").gameObject, "btnTops", top, "ShowTop");
+        Scene.Button(panel, "btnClose", top, "Close");
+        Scene.Button(root.transform.Find("panelPreload").gameObject, "btnTops", top, "ShowTop");
 
         GameObject head = Scene.Child(panel, "header");
         top.lbl_selectedGameName = Scene.Label(head, "lblGameName");
         top.ImgGameType = Scene.Sprite(head, "imgGameType");
-        Btn(head, "btnGameActions", top, "BtnGameActionsClicked");
+        Scene.Button(head, "btnGameActions", top, "BtnGameActionsClicked");
 
         GameObject middle = Scene.Child(panel, "Middle");
         top.Middle = middle;
-        top._btnTop100 = Btn(middle, "btnTop100", top, "Top100");
+        top._btnTop100 = Scene.Button(middle, "btnTop100", top, "Top100");
         top._btnTop100.SetActive(false);
         top._backTop100 = Scene.Child(middle, "backTop100");
-        top._btnTopMy = Btn(middle, "btnTopMy", top, "TopMy");
+        top._btnTopMy = Scene.Button(middle, "btnTopMy", top, "TopMy");
         top._backTopMy = Scene.Child(middle, "backTopMy", false);
         top.scrollTop100 = Scene.Add<UIScrollView>(middle, "scrollTop100");
         top.gridTop100 = List(top.scrollTop100.gameObject);
@@ -445,7 +445,7 @@ public static class PagesScene
         top.PrefabItemStatisticTop = Scene.Prefab(row);
 
         // Gift: wobbles (TweenRotation) while the page is shown; a click opens the super bonus.
-        top.Gift = Btn(panel, "Gift", top, "OpenGifts");
+        top.Gift = Scene.Button(panel, "Gift", top, "OpenGifts");
         TweenRotation tr = Scene.Tween<TweenRotation>(top.Gift);
         tr.from = new Vector3(0f, 0f, -10f);
         tr.to = new Vector3(0f, 0f, 10f);
@@ -463,7 +463,7 @@ public static class PagesScene
         GiftsPage gp = shop.AddComponent<GiftsPage>();
         GameObject modal = Scene.Child(shop, "modalGift");
         gp._modalGift = modal;
-        Btn(modal, "btnShow", gp, "OnShowPanel");
+        Scene.Button(modal, "btnShow", gp, "OnShowPanel");
         GameObject cat = Scene.Child(modal, "catalogue");
         gp._tableGiftScroll = cat.AddComponent<UIScrollView>();
         gp._tableGiftGride = Scene.Add<UIGrid>(cat, "grid");
@@ -474,7 +474,7 @@ public static class PagesScene
         // Catalogue item: a click chooses it for sending (SendGift(Transform) with the item).
         GameObject item = Scene.Child(null, "itemGift");
         item.AddComponent<UISprite>();
-        Btn(item, null, gp, "SendGift", item.transform);
+        Scene.Button(item, null, gp, "SendGift", item.transform);
         Scene.Label(item, "txtPrice");
         Scene.Tex(item, "texture2d");
         Scene.Child(item, "border", false);
@@ -491,8 +491,8 @@ public static class PagesScene
         sp.to = Vector3.zero;
         Scene.Child(send, "backDack", false);
         Scene.Tex(Scene.Child(send, "panelGift"), "texture2d");
-        Scene.Label(Btn(send, "btnSend", gp, "OnClickSendGift"), "txtPrize");
-        Btn(send, "btnClose", gp, "CloseGiftSend");
+        Scene.Label(Scene.Button(send, "btnSend", gp, "OnClickSendGift"), "txtPrize");
+        Scene.Button(send, "btnClose", gp, "CloseGiftSend");
         gp._inputText = Scene.Add<UIInput>(send, "inputText");
         GameObject sv = Scene.Child(send, "sendView");
         gp._sendView = sv.AddComponent<UIScrollView>();
@@ -500,15 +500,15 @@ public static class PagesScene
         gp._sendScrollBar = Scene.Add<UIScrollBar>(send, "scrollBar");
 
         GameObject users = Scene.Child(send, "backUsers");
-        Btn(users, "btnPlus", gp, "PlusUserBtn");
-        Btn(users, "btnEnterUser", gp, "SetUser").SetActive(false);
+        Scene.Button(users, "btnPlus", gp, "PlusUserBtn");
+        Scene.Button(users, "btnEnterUser", gp, "SetUser").SetActive(false);
         gp._userNameFull = Scene.Add<UIInput>(users, "InputName");
         gp._userNameFull.gameObject.SetActive(false);
         Scene.Child(users, "backAva", false);
         Scene.Tex(users, "ava").gameObject.SetActive(false);
         Scene.Child(users, "backText", false);
         Scene.Label(users, "txt").gameObject.SetActive(false);
-        Btn(users, "btnDelPlayer", gp, "CancelPlayer").SetActive(false);
+        Scene.Button(users, "btnDelPlayer", gp, "CancelPlayer").SetActive(false);
     }
 
     // ---------------------------------------------------------------- profile, sound, logs
@@ -543,16 +543,6 @@ public static class PagesScene
             TablesPage.Instance.OnTableLookGame();
         else
             TablesPage.Instance.JointToGame();
-    }
-
-    /// <summary>A child (or, with a null name, the object itself) with a UIButton whose onClick calls
-    /// target.method(args), the handler named on the widget.</summary>
-    static GameObject Btn(GameObject parent, string name, MonoBehaviour target, string method, params object[] args)
-    {
-        GameObject go = name == null ? parent : Scene.Child(parent, name);
-        UIButton b = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
-        EventDelegate.Add(b.onClick, new EventDelegate(target, method, args));
-        return go;
     }
 
     /// <summary>A one-column list grid named "grid".</summary>
