@@ -86,11 +86,13 @@ public class PreLoadGame : MonoBehaviour
     }
 
     /// <summary>
-    /// Hides the panel; TablesPage's list poll ends at its next pass.
+    /// Hides the panel and shows the games list again; TablesPage's list poll ends at its next pass.
     /// </summary>
     public void ClosePreLoad()
     {
         panelPreload.SetActive(false);
+        if (MainMenuPage.Instance != null)
+            MainMenuPage.Instance._listGames.SetActive(true);
     }
 
     public bool IsOpen()

@@ -37,6 +37,9 @@ public class PagesLobbyTests : LobbyTest
         X("click UIRoot/panelGame/tableGames/8");
         Assert.Equal(("Нарды длинные", "20"), (Txt(P + "imgGameType/txtType"), Txt(P + "imgGameType/playersTXT")));
         Assert.False(On("UIRoot/panelGame"));
+        X("click " + P + "btnExit");                 // the games list and its tiles come back
+        Assert.True(On("UIRoot/panelGame") && On("UIRoot/panelGame/tableGames/8") && !On("UIRoot/panelPreload"));
+        X("click UIRoot/panelGame/tableGames/8");
         X("click " + P + "btnRules");
         X("wait 1");
         Assert.Equal(new[] { "NardsLong" }, Go("UIRoot/modalRules/Games").transform.Cast<Transform>().Where(c => c.gameObject.activeSelf).Select(c => c.name));
