@@ -135,16 +135,15 @@ public class MainManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Id of the cached player with that login (surrounding spaces ignored), -1 when unknown.
+    /// Id of the cached player with that login, -1 when unknown.
     /// </summary>
     public int GetIdByLogin(string login)
     {
         if (string.IsNullOrEmpty(login))
             return -1;
-        string name = login.Trim();
         foreach (UserData user in _users.Values)
         {
-            if (user.login == name)
+            if (user.login == login)
                 return user.id;
         }
         return -1;

@@ -155,7 +155,6 @@ internal static class Scene
     {
         GameObject go = Child(parent, "SoundManager");
         AudioSource src = go.AddComponent<AudioSource>();
-        src.playOnAwake = false;
         SoundManager sm = go.AddComponent<SoundManager>();
         sm.source = src;
         sm.clickOn = Clip("click_on");

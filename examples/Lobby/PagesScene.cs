@@ -69,15 +69,8 @@ public static class PagesScene
     /// MainMenuPage's object, the one the host sends "set_hash" to.</summary>
     public static GameObject Build()
     {
-        GameObject mmPrefab = Scene.Child(null, "MainManager");
-        mmPrefab.tag = "MainManager";
-        mmPrefab.AddComponent<MainManager>();
-        Scene.Prefab(mmPrefab);
-
-        GameObject nmPrefab = Scene.Child(null, "NetworkManager");
-        nmPrefab.tag = "NetworkManager";
-        nmPrefab.AddComponent<NetworkManager>();
-        Scene.Prefab(nmPrefab);
+        GameObject mmPrefab = Scene.MainManagerPrefab();
+        GameObject nmPrefab = Scene.Prefab(Scene.Network(null));
 
         GameObject root = Scene.Child(null, "UIRoot");
         root.tag = "UI_RootPanels";

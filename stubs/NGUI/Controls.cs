@@ -86,7 +86,6 @@ public class UIScrollBar : MonoBehaviour
 /// and the view remembers where the content stood at Start.</summary>
 public class UIScrollView : MonoBehaviour
 {
-    public UIScrollBar verticalScrollBar;
     Vector3 mStart;
     bool mStartKnown;
 
@@ -107,26 +106,10 @@ public class UIScrollView : MonoBehaviour
         UpdatePosition();
     }
 
-    /// <summary>Sets the vertical bar from how far the content is scrolled up, over the height its rows
-    /// span (children and grandchildren, e.g. a grid's cells): scrolled by the whole span gives 1.</summary>
+    /// <summary>Takes the content's place as the start if none is known yet (no scroll bars here).</summary>
     public void UpdatePosition()
     {
         RememberStart();
-        if (verticalScrollBar == null) return;
-        float top = 0f, bottom = 0f;
-        foreach (Transform child in transform)
-        {
-            float y = child.localPosition.y;
-            top = Mathf.Max(top, y);
-            bottom = Mathf.Min(bottom, y);
-            foreach (Transform row in child)
-            {
-                top = Mathf.Max(top, y + row.localPosition.y);
-                bottom = Mathf.Min(bottom, y + row.localPosition.y);
-            }
-        }
-        float span = top - bottom;
-        verticalScrollBar.value = span > 0f ? (transform.localPosition.y - mStart.y) / span : 0f;
     }
 }
 
@@ -142,17 +125,14 @@ public class UIGrid : MonoBehaviour
     public float cellHeight = 200f;
     /// <summary>Cells per line; 0 = one endless line.</summary>
     public int maxPerLine;
-    /// <summary>Inactive children take no cell.</summary>
-    public bool hideInactive = true;
-
     void Start() { Reposition(); }
 
-    /// <summary>The children that take cells, in layout order.</summary>
+    /// <summary>The children that take cells (inactive ones take none), in layout order.</summary>
     public List<Transform> GetChildList()
     {
         List<Transform> list = new List<Transform>();
         foreach (Transform t in transform)
-            if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
+            if (t.gameObject.activeSelf) list.Add(t);
         if (sorting == Sorting.Alphabetic) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
         return list;
     }
@@ -184,16 +164,14 @@ public class UIGrid : MonoBehaviour
     }
 }
 
-/// <summary>A text area that keeps the lines added to it (the oldest go past paragraphHistory).</summary>
+/// <summary>A text area that keeps the lines added to it.</summary>
 public class UITextList : MonoBehaviour
 {
-    public int paragraphHistory = 100;
     public readonly List<string> lines = new List<string>();
 
     public void Add(string text)
     {
         lines.Add(text);
-        while (lines.Count > paragraphHistory) lines.RemoveAt(0);
     }
 }
 

@@ -6,11 +6,11 @@ using UnityEngine;
 /// Moves a factor between 0 and 1 over duration seconds of engine time, in Update while enabled (an
 /// enabled tween plays), and hands it to OnUpdate. Forward runs 0 to 1, reverse 1 to 0. With style Once
 /// the play ends at the far end: the last sample, the tween disables itself and onFinished runs
-/// (one-shot delegates are removed). Loop starts over, PingPong turns round; those never finish.
+/// (one-shot delegates are removed). PingPong turns round and never finishes.
 /// </summary>
 public abstract class UITweener : MonoBehaviour
 {
-    public enum Style { Once, Loop, PingPong }
+    public enum Style { Once, PingPong }
 
     public Style style = Style.Once;
     public float duration = 1f;
@@ -43,11 +43,7 @@ public abstract class UITweener : MonoBehaviour
             EventDelegate.Execute(onFinished);
             return;
         }
-        if (atEnd && style == Style.Loop)
-        {
-            f -= Mathf.Floor(f);
-        }
-        else if (atEnd && style == Style.PingPong)
+        if (atEnd && style == Style.PingPong)
         {
             f = mDirection > 0f ? 2f - f : -f;
             mDirection = -mDirection;

@@ -17,9 +17,6 @@ public class UIWidget : UIRect
     int mWidth = 100;
     int mHeight = 100;
 
-    /// <summary>Set by MarkAsChanged and by every change of size, colour or content: the widget must be redrawn.</summary>
-    public bool hasChanged { get; set; }
-
     public int width { get => mWidth; set { mWidth = value; MarkAsChanged(); } }
     public int height { get => mHeight; set { mHeight = value; MarkAsChanged(); } }
     public Pivot pivot { get => mPivot; set { mPivot = value; MarkAsChanged(); } }
@@ -41,7 +38,8 @@ public class UIWidget : UIRect
 
     public Vector2 localSize => new Vector2(mWidth, mHeight);
 
-    public void MarkAsChanged() { hasChanged = true; }
+    /// <summary>Nothing is redrawn here: what the widget holds is what it shows.</summary>
+    public void MarkAsChanged() { }
 }
 
 public class UILabel : UIWidget

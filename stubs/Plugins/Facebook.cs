@@ -8,15 +8,13 @@ public static class FB
 
     /// <summary>What the SDK was asked, in order: "Init", "ActivateApp".</summary>
     public static readonly List<string> Calls = new List<string>();
-    /// <summary>The stand-in device's network: when false, Init answers with IsInitialized still false.</summary>
-    public static bool Reachable = true;
 
     public static bool IsInitialized { get; private set; }
 
     public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)
     {
         Calls.Add("Init");
-        IsInitialized = Reachable;
+        IsInitialized = true;
         if (onInitComplete != null) onInitComplete();
     }
 
@@ -25,11 +23,10 @@ public static class FB
         Calls.Add("ActivateApp");
     }
 
-    /// <summary>Back to a fresh start (for the tests): not initialized, reachable, nothing recorded.</summary>
+    /// <summary>Back to a fresh start (for the tests): not initialized, nothing recorded.</summary>
     public static void Reset()
     {
         Calls.Clear();
-        Reachable = true;
         IsInitialized = false;
     }
 }

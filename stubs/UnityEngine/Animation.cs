@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-
     public struct Keyframe
     {
         public float time, value, inTangent, outTangent;
@@ -70,7 +68,6 @@ namespace UnityEngine
     public sealed class AnimationClip : Object
     {
         internal readonly Dictionary<(string path, string property), AnimationCurve> _curves = new Dictionary<(string, string), AnimationCurve>();
-        public WrapMode wrapMode = WrapMode.Default;
 
         public float length
         {
@@ -92,22 +89,16 @@ namespace UnityEngine
     [Serializable]
     public sealed class AnimationState
     {
-        internal AnimationState(AnimationClip clip, string name) { this.clip = clip; this.name = name; wrapMode = clip.wrapMode; }
+        internal AnimationState(AnimationClip clip, string name) { this.clip = clip; this.name = name; }
         public AnimationClip clip { get; internal set; }
         public string name { get; }
         public float time { get; set; }
-        public float speed { get; set; } = 1f;
-        public float weight { get; set; }
         public bool enabled { get; set; }
-        public WrapMode wrapMode { get; set; }
         public float length => clip.length;
     }
 
     public sealed class Animation : Behaviour
     {
-        public AnimationClip clip;
-        public bool playAutomatically = true;
-        public WrapMode wrapMode = WrapMode.Default;
         readonly List<AnimationState> _states = new List<AnimationState>();
         AnimationState _playing;
         float _fade, _fadeTime;
@@ -124,15 +115,7 @@ namespace UnityEngine
             _states.Add(new AnimationState(clip, newName));
         }
 
-        public bool Play() => clip != null ? PlayState(StateFor(clip), 0f) : false;
         public void CrossFade(string animation, float fadeLength) => PlayState(this[animation], fadeLength);
-
-        AnimationState StateFor(AnimationClip c)
-        {
-            var st = _states.Find(s => s.clip == c);
-            if (st == null) { AddClip(c, c.name); st = this[c.name]; }
-            return st;
-        }
 
         bool PlayState(AnimationState st, float fade)
         {
@@ -148,7 +131,7 @@ namespace UnityEngine
                 }
             }
             _fade = fade; _fadeTime = 0f;
-            st.time = 0f; st.enabled = true; st.weight = 1f;
+            st.time = 0f; st.enabled = true;
             _playing = st;
             Sample(st, fade > 0f ? 0f : 1f);
             return true;
@@ -160,26 +143,17 @@ namespace UnityEngine
             _playing = null;
         }
 
-        internal override void EngineAwake()
-        {
-            if (clip != null && this[clip.name] == null) AddClip(clip, clip.name);
-            if (playAutomatically && clip != null) Play();
-        }
-
         internal override void EngineUpdate()
         {
             var st = _playing;
             if (st == null) return;
             float dt = Time.deltaTime;
-            st.time += dt * st.speed;
+            st.time += dt;
             _fadeTime += dt;
             float len = st.length;
-            var wrap = st.wrapMode != WrapMode.Default ? st.wrapMode : wrapMode;
             float t = st.time;
             bool ended = false;
-            if (wrap == WrapMode.Loop && len > 0f) t = Mathf.Repeat(t, len);
-            else if (wrap == WrapMode.PingPong && len > 0f) t = Mathf.PingPong(t, len);
-            else if (t >= len) { t = len; ended = wrap != WrapMode.ClampForever; }
+            if (t >= len) { t = len; ended = true; }
             float w = _fade > 0f ? Mathf.Clamp01(_fadeTime / _fade) : 1f;
             float keep = st.time; st.time = t; Sample(st, w); st.time = ended ? 0f : keep;
             if (ended) { st.enabled = false; _playing = null; }

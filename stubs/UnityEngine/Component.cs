@@ -39,6 +39,5 @@ namespace UnityEngine
 
         // engine-side hooks for the built-in behaviours (animation, ...)
         internal virtual void EngineUpdate() { }
-        internal virtual void EngineAwake() { }
     }
 }

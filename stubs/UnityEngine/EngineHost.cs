@@ -9,7 +9,6 @@ namespace UnityEngine
     public static class EngineHost
     {
         public static readonly List<string> Log = new List<string>();
-        public static bool Echo;
         public static bool QuitRequested;
         public static string LoadedLevel;
         /// <summary>Levels the engine can load by name: Application.LoadLevel/LoadLevelAsync builds the
@@ -125,7 +124,6 @@ namespace UnityEngine
             if (!b._awoken)
             {
                 b._awoken = true;
-                b.EngineAwake();
                 Call(b, "Awake");
                 if (b._destroyed || !b._go.activeInHierarchy) return;
             }

@@ -9,7 +9,6 @@ namespace UnityEngine
         static void Write(string line)
         {
             lock (EngineHost.Log) EngineHost.Log.Add(line);
-            if (EngineHost.Echo) Console.WriteLine(line);
         }
         static string Text(object message) => message == null ? "Null" : message.ToString();
         public static void Log(object message) => Write(Text(message));
@@ -145,13 +144,9 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
-        public bool playOnAwake = true;
         public readonly List<AudioClip> Played = new List<AudioClip>();
-        public void Play() { Played.Add(clip); }
         public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
         public void PlayOneShot(AudioClip c, float volumeScale) { Played.Add(c); }
-        internal override void EngineAwake() { if (playOnAwake && clip != null) Play(); }
     }
 
     public class Collider : Component

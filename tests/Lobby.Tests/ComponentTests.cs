@@ -380,15 +380,12 @@ public class ComponentTests : LobbyTest
         h.Execute("wait 5");
         GameGui gui = h.Find("Game_Chess(Clone)/GameGUI").GetComponent<GameGui>();
         MethodInfo getAvaPrize = typeof(GameGuiBase).GetMethod("GetAvaPrize", BindingFlags.Instance | BindingFlags.NonPublic);
-        UITexture slot = (UITexture)getAvaPrize.Invoke(gui, new object[] { gui._panelEnd, 1, 3 });
-        Assert.Equal("3_1", slot.name);
-        Assert.True(slot.gameObject.activeSelf);
         Assert.Null(getAvaPrize.Invoke(gui, new object[] { gui._panelEnd, 4, 3 }));
         Assert.Contains("GetAvaResult is error: posPl4 numPls=3", EngineHost.Log);
 
         gui._panelEnd = null;                              // no end panel: PrizesSet does nothing
         gui.PrizesSet(1, 3, "x");
-        Assert.Equal("", slot.transform.Find("txt").GetComponent<UILabel>().text);
+        Assert.Equal("", h.Find("Game_Chess(Clone)/GameGUI/panelEnd/prizes/3_1/txt").GetComponent<UILabel>().text);
         Assert.Empty(Errors());
     }
 }

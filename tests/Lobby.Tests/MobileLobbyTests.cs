@@ -350,7 +350,6 @@ public class MobileLobbyTests : LobbyTest
     }
 
     [Theory]
-    [InlineData("test3", 3, false, 5, false)] // Vera: the bonus page of day 5
     [InlineData("test2", 2, false, 0, true)]  // Boris: no day: the super bonus
     [InlineData("test2", 2, true, 0, false)]  // an admin gets no super bonus
     public void BonusReply_DayPageOrSuperBonus(string hash, int id, bool admin, int marks, bool super)

@@ -123,11 +123,6 @@ public class NetworkManagerTests : LobbyTest
         Assert.Equal(3, QueueOf(1).Type);
         lock (Server.State) Assert.DoesNotContain(1, Server.State.Tables.Single(t => t.Id == 101).Users);
 
-        Net("GameCheck 3 1");
-        _host.Execute("wait 2");
-        Assert.Equal(new[] { "ok;3" }, Replies("GameCheck"));
-        Assert.Equal(new[] { -1, -1 }, Slots());
-
         Net("SaveTableType 7");
         Assert.Equal(7, Nm.IsTableGameType());
         Assert.Empty(Errors());

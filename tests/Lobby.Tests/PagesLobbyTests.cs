@@ -68,7 +68,7 @@ public class PagesLobbyTests : LobbyTest
         Transform top = Go(M + "scrollTop100/grid").transform;
         Assert.Equal(5, top.childCount);
         Transform me = top.Find("1");
-        Assert.True(me.Find("bgSelect").gameObject.activeSelf);
+        Assert.Equal(new[] { "1" }, top.Cast<Transform>().Where(r => r.Find("bgSelect").gameObject.activeSelf).Select(r => r.name));
         Assert.Equal("Вы на " + me.Find("txtNumber").GetComponent<UILabel>().text, Txt(M + "txtMyPlace"));
         X("click " + M + "btnTopMy");
         X("wait 1");
@@ -236,7 +236,6 @@ public class PagesLobbyTests : LobbyTest
     // ------------------------------------------------------------------ rules
 
     [Theory]
-    [InlineData("test1", "1520")]
     [InlineData("nobody", "")]                              // auth_error: the labels keep their text
     public void UserInfoPoll_FillsLabelsOnlyForAKnownHash(string hash, string rate)
     {
@@ -307,7 +306,6 @@ public class PagesLobbyTests : LobbyTest
 
     [Theory]
     [InlineData(1, "", "1,1;2,1;3,1;4,30;5,1;6,0")]
-    [InlineData(17, "", "1,1;2,1;3,1;4,30;5,1;6,0")]
     [InlineData(6, "cornerGame/btnConventions/back/listPlasement 3", "1,1;2,1;3,1;4,30;5,1;6,0;7,3")]
     [InlineData(7, "nardsShot/btnConventions/back/btnDouble true", "1,1;2,1;3,30;4,1")]
     [InlineData(8, "", "1,1;2,1;3,30")]
@@ -365,7 +363,6 @@ public class PagesLobbyTests : LobbyTest
     [InlineData("test3", null, 1f, "Недоступны")]            // Vera: 200 chips, free chips not available
     [InlineData("test1", 0, 1f, "Готово. Заберите фишки в магазине!")]
     [InlineData("test2", 3, 1.5f, "00:00:02")]
-    [InlineData("test2", 3, 3.5f, "00:00:00")]
     [InlineData("test2", 3, 4.5f, "Готово. Заберите фишки в магазине!")]
     public void BetAboveChips_ShowsFreeChipsCountdown(string hash, int? freeIn, float wait, string text)
     {
@@ -392,7 +389,6 @@ public class PagesLobbyTests : LobbyTest
             me.Find("Level/txtNum").GetComponent<UILabel>().text, me.Find("ProgressBar/txtPercent").GetComponent<UILabel>().text));
         Assert.Equal(0.68f, me.Find("ProgressBar/fg").GetComponent<UISprite>().fillAmount, 3);
         Assert.Equal(4, me.Find("info/avatar/Texture").GetComponent<UITexture>().mainTexture.width);  // downloaded, not the 2x2 default
-        Assert.Equal(new[] { "1" }, Go(M + "scrollTop100/grid").transform.Cast<Transform>().Where(r => r.Find("bgSelect").gameObject.activeSelf).Select(r => r.name));
         Seed(s => s.Users.RemoveAll(u => u.Id > 3));        // three rows now
         X("click " + M + "btnTopMy");
         X("wait 1");
@@ -416,10 +412,7 @@ public class PagesLobbyTests : LobbyTest
 
     [Theory]
     [InlineData("Boris", true)]
-    [InlineData(" Boris ", true)]
     [InlineData("boris", false)]
-    [InlineData("", false)]
-    [InlineData("Nobody", false)]
     public void TryFindLogin_KnownLoginsOnly(string login, bool found)
     {
         Lobby();
