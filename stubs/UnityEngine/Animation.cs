@@ -150,13 +150,10 @@ namespace UnityEngine
             float dt = Time.deltaTime;
             st.time += dt;
             _fadeTime += dt;
-            float len = st.length;
-            float t = st.time;
-            bool ended = false;
-            if (t >= len) { t = len; ended = true; }
-            float w = _fade > 0f ? Mathf.Clamp01(_fadeTime / _fade) : 1f;
-            float keep = st.time; st.time = t; Sample(st, w); st.time = ended ? 0f : keep;
-            if (ended) { st.enabled = false; _playing = null; }
+            bool ended = st.time >= st.length;
+            if (ended) st.time = st.length;
+            Sample(st, _fade > 0f ? Mathf.Clamp01(_fadeTime / _fade) : 1f);
+            if (ended) { st.time = 0f; st.enabled = false; _playing = null; }
         }
 
         Transform Target(string path) => string.IsNullOrEmpty(path) ? transform : transform.Find(path);

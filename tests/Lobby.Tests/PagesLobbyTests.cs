@@ -18,6 +18,7 @@ public class PagesLobbyTests : LobbyTest
     MainManager Mm { get { return GameObject.FindGameObjectWithTag("MainManager").GetComponent<MainManager>(); } }
     void Lobby(string hash = "test1") { H = Start("pages", hash); X("wait 2"); }
     void Game(int type, string tab) { X("call UIRoot OnClickGame " + type); X("click " + P + tab); }
+    void Tops() { UnityEngine.Random.seed = 7; Lobby(); X("click " + P + "btnTops"); X("wait 2"); }
     GameServer.Table TableOf(int user) { lock (Server.State) return Server.State.Tables.FirstOrDefault(t => t.Users.Contains(user)); }
     void Seed(Action<GameServer.State> change) { lock (Server.State) change(Server.State); }
 
@@ -61,10 +62,7 @@ public class PagesLobbyTests : LobbyTest
     [Fact]
     public void Job09_Tops()
     {
-        UnityEngine.Random.seed = 7;
-        Lobby();
-        X("click " + P + "btnTops");
-        X("wait 2");
+        Tops();
         Transform top = Go(M + "scrollTop100/grid").transform;
         Assert.Equal(5, top.childCount);
         Transform me = top.Find("1");
@@ -380,10 +378,7 @@ public class PagesLobbyTests : LobbyTest
     [Fact]
     public void TopInfo_RowsAndShortReplyDropped()
     {
-        UnityEngine.Random.seed = 7;
-        Lobby();
-        X("click " + P + "btnTops");
-        X("wait 2");
+        Tops();
         Transform me = Go(M + "scrollTop100/grid/1").transform;
         Assert.Equal(("Anna", "7", "340/500"), (me.Find("info/lbl_name").GetComponent<UILabel>().text,
             me.Find("Level/txtNum").GetComponent<UILabel>().text, me.Find("ProgressBar/txtPercent").GetComponent<UILabel>().text));
