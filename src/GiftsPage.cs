@@ -252,11 +252,13 @@ public class GiftsPage : MonoBehaviour {
 
     /// <summary>
     /// Shows the chosen catalogue item as the only entry in the send grid and records its id and
-    /// name. Destroy is deferred to the end of the frame, and Clear empties only the local list.
+    /// name. Destroy is deferred to the end of the frame, so the old entries leave the grid first
+    /// and Reposition lays out the new one alone.
     /// </summary>
     public void SendGift (Transform trItem) {
         List<Transform> arrChild = _sendGride.GetChildList ();
         for (int i = 0; i < arrChild.Count; i++) {
+            arrChild[i].parent = null;
             Destroy (arrChild[i].gameObject);
         }
         arrChild.Clear ();

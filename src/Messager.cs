@@ -11,14 +11,15 @@ public class Messager : MonoBehaviour {
 
     private bool _bReadMsg = true;
     void Start () {
-        // Both loops poll every 10 seconds once they are running.
-        StartCoroutine (ReadMsgs (10));
-        StartCoroutine (ReadMsgsNot (10));
+        // Both loops poll every 10 seconds once they are running. They are started by name, so
+        // that CheckMsgs can stop them by name.
+        StartCoroutine ("ReadMsgs", 10f);
+        StartCoroutine ("ReadMsgsNot", 10f);
     }    
 
     /// <summary>
-    /// Clearing the flag makes both loops exit at their next while check. Setting it starts a fresh
-    /// pair of loops.
+    /// Clearing the flag stops both loops. Setting it replaces the running loops with a fresh
+    /// pair.
     /// </summary>
     public void CheckMsgs (bool state) {
         _bReadMsg = state;
@@ -27,8 +28,10 @@ public class Messager : MonoBehaviour {
             StopCoroutine ("ReadMsgsNot");
         }
         else {
-            StartCoroutine (ReadMsgs (10));
-            StartCoroutine (ReadMsgsNot (10));
+            StopCoroutine ("ReadMsgs");
+            StopCoroutine ("ReadMsgsNot");
+            StartCoroutine ("ReadMsgs", 10f);
+            StartCoroutine ("ReadMsgsNot", 10f);
         }
     }
 

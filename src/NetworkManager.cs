@@ -395,17 +395,13 @@ public class NetworkManager : MonoBehaviour
         
         _timerRandomGame = 0;
 
-        // Leaving the old random queue has to finish before joining a new one. The loop polls
-        // every second until CancelGameRandom clears _typeRandomGame. If that exit request fails,
-        // the loop never ends.
+        // Leaving the old random queue has to finish before joining a new one. If that exit
+        // request fails, nothing is sent.
         if (_typeRandomGame != -1)
         {
-            StartCoroutine(CancelGameRandom(null));
-            while (_typeRandomGame != -1)
-            {
-                yield return new WaitForSeconds(1f);
-                Debug.Log("waiting: CancelGameRandom");
-            }
+            yield return StartCoroutine(CancelGameRandom(null));
+            if (_typeRandomGame != -1)
+                yield break;
         }
 
         int type = GlobalData.game_ss_type;
@@ -542,16 +538,15 @@ public class NetworkManager : MonoBehaviour
             _timerRandomGame = 0;
             www.Dispose();
 
-            // The new type is recorded before the server accepts games_go, and it is kept even if
-            // that request fails or is refused. Unlike PlayingRandomGame, the reply is not checked
-            // for "ok".
-            _typeRandomGame = gameType;
+            // The old queue is left. As in PlayingRandomGame, the new type is recorded only on an
+            // exact "ok" reply to games_go.
+            _typeRandomGame = -1;
             form = new WWWForm();
             form.AddField("api", "games");
             form.AddField("api_2", "main");
             form.AddField("func", "games_go");
             form.AddField("hash", _mManager.GetHash());
-            form.AddField("tid", _typeRandomGame);
+            form.AddField("tid", gameType);
             form.AddField("cp", numPl);
             form.AddField("chips", bet);
             www = new WWW(GlobalData.URL, form);
@@ -564,6 +559,8 @@ public class NetworkManager : MonoBehaviour
             }
             else
             {
+                if (www.text == "ok")
+                    _typeRandomGame = gameType;
                 _timerRandomGame = 0;
                 
                 if (null != funcAction)
@@ -830,15 +827,12 @@ public class NetworkManager : MonoBehaviour
             yield break;
         
         // Any random queue is left first, and this waits for it to finish, because a player is in
-        // only one matchmaking slot at a time.
+        // only one matchmaking slot at a time. If the exit fails, no table is created.
         if (_typeRandomGame != -1)
         {
-            StartCoroutine(CancelGameRandom(null));
-            while (_typeRandomGame != -1)
-            {
-                yield return new WaitForSeconds(1f);
-                Debug.Log("waiting: CancelGameRandom");
-            }
+            yield return StartCoroutine(CancelGameRandom(null));
+            if (_typeRandomGame != -1)
+                yield break;
         }
 
         WWWForm form = new WWWForm();
@@ -891,12 +885,9 @@ public class NetworkManager : MonoBehaviour
         // Same order as TableAdding: leave random matchmaking before joining a table.
         if (_typeRandomGame != -1)
         {
-            StartCoroutine(CancelGameRandom(null));
-            while (_typeRandomGame != -1)
-            {
-                yield return new WaitForSeconds(1f);
-                Debug.Log("waiting: CancelGameRandom");
-            }
+            yield return StartCoroutine(CancelGameRandom(null));
+            if (_typeRandomGame != -1)
+                yield break;
         }
 
         WWWForm form = new WWWForm();
@@ -1672,8 +1663,7 @@ public class NetworkManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The caller receives the raw reply followed by ';' and the result message. www is not
-    /// disposed on either path in this method.
+    /// The caller receives the raw reply followed by ';' and the result message.
     /// </summary>
     private IEnumerator BuyingPro(NewRequestEventHandler funcAction, string pro)
     {
@@ -1705,6 +1695,7 @@ public class NetworkManager : MonoBehaviour
                 Debug.Log("funcAction is null");
             }
         }
+        www.Dispose();
     }
 
     public void GiftsReadAll(NetworkManager.NewRequestEventHandler funcAction, int cat, float startDelay)

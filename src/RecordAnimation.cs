@@ -156,9 +156,9 @@ public class RecordAnimation : MonoBehaviour
 		{
         // Adds the clip again so the latest curves are what gets played.
         _animObj.GetComponent<Animation>().AddClip(clip, clip.name); 
-		}
         // Fades in over 0.1 seconds from whatever is playing.
         _animObj.GetComponent<Animation>().CrossFade(clip.name, 0.1f);
         isPlaying = true;
+		}
     }
 }

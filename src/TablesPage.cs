@@ -853,6 +853,7 @@ public class TablesPage : MonoBehaviour {
 					if (info [3 + j] != "0") {
 						int idUser = int.Parse (info [3 + j]);
 						UserData uData = _mManager.GetUser (idUser);
+						tr.FindChild (j.ToString ()).gameObject.SetActive (true);
 						
 						// id -1 means the user is not cached. The row is filled later by
 						// ReadUsedInfo, keyed by the seat index the server sends back.
@@ -953,8 +954,7 @@ public class TablesPage : MonoBehaviour {
 
 			SetNumPlayers(randomGame, true);
 			randomGame.gameObject.SetActive (true);
-			// The scale tween played is the chess panel's, while randomGame is the one shown.
-			TweenScale tweenScale = chessGame.GetComponent<TweenScale>();
+			TweenScale tweenScale = randomGame.GetComponent<TweenScale>();
 			tweenScale.ResetToBeginning();
 			tweenScale.PlayForward();
 			tabNewGame.gameObject.SetActive (true);
@@ -1467,6 +1467,12 @@ public class TablesPage : MonoBehaviour {
 		} else {
 			if (www.text == "ok") {
 				bCheckGame = false;
+				// The old table is left even if the new one refuses the player.
+				_idMyTable = -1;
+				_mManager.requestGameID = -1;
+				tab02.transform.FindChild ("btnCancel").gameObject.SetActive (false);
+				tab02.transform.FindChild ("btnNewTable").gameObject.SetActive (true);
+				_bet.SetActive(true);
 				WWWForm formNew = new WWWForm ();
 				formNew.AddField ("api", "stols");
 				formNew.AddField ("func", "add");
@@ -1493,6 +1499,7 @@ public class TablesPage : MonoBehaviour {
 						_tableScroll.UpdatePosition();
 					}
 				}
+				wwwNew.Dispose ();
 			}
 		}
 		
@@ -1630,8 +1637,8 @@ public class TablesPage : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Starts random matchmaking. The gameType argument goes only into the log and requestGameID;
-	/// the request itself reads _numPlRandom and _betTxt when it runs, not numPls and chips.
+	/// Starts random matchmaking of gameType with numPls seats and the chips bet. A search
+	/// cancelled before the "ok" reply is left at once instead of polled.
 	/// </summary>
 	private IEnumerator PlayRandomGame (int gameType, int numPls, string chips)
 	{
@@ -1646,8 +1653,8 @@ public class TablesPage : MonoBehaviour {
 		
 		form.AddField ("hash", _mManager.GetHash ());
 		form.AddField ("tid", gameType);
-		form.AddField ("cp", _numPlRandom);
-		form.AddField ("chips", _betTxt.text);
+		form.AddField ("cp", numPls);
+		form.AddField ("chips", chips);
 		
 		WWW wwwRequest = new WWW (GlobalData.URL, form);
 		yield return wwwRequest;
@@ -1657,9 +1664,13 @@ public class TablesPage : MonoBehaviour {
 			_mManager.requestGameID = -1;
 			bRunRandomGame = false;
 		} else if (wwwRequest.text == "ok") {
-			bCheckGame = true;
 			_mManager.requestGameID = gameType;
-			StartCoroutine (IsStartGame (GlobalData.game_ss_type, 1));
+			if (bRunRandomGame) {
+				bCheckGame = true;
+				StartCoroutine (IsStartGame (GlobalData.game_ss_type, 1));
+			} else {
+				StartCoroutine (ExitFromRandomGame ());
+			}
 		} else {
 			if (wwwRequest.text == "energy_low") {
 				CheckFishka();				
@@ -1878,8 +1889,8 @@ public class TablesPage : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Loads the avatar from URL2 + path into the given UITexture and caches it in MainManager. The
-	/// cache step runs even when the target row was destroyed meanwhile.
+	/// Loads the avatar from URL2 + path into the given UITexture and caches it in MainManager. A
+	/// row destroyed meanwhile gets nothing, and nothing is cached.
 	/// </summary>
 	private IEnumerator LoadAva (string path, int idUser, string login, Transform item)
 	{
@@ -1899,7 +1910,8 @@ public class TablesPage : MonoBehaviour {
 			www.LoadImageIntoTexture (text2D);
 			
 			if (item == null) {
-				// Leaving here skips the Dispose at the end.
+				Destroy (text2D);
+				www.Dispose ();
 				yield break;
 			}
 			

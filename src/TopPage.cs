@@ -61,11 +61,14 @@ public class TopPage : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The gift starts wobbling after 10 seconds and stops 12 seconds later.
+	/// The gift starts wobbling after 10 seconds, unless it was opened meanwhile, and stops 12
+	/// seconds later.
 	/// </summary>
 	IEnumerator StopGiftMoving()
 	{
 		yield return new WaitForSeconds(10);
+		if(_GiftOpenning)
+			yield break;
 		Gift.GetComponent<TweenRotation>().enabled = true;
 		Gift.GetComponent<TweenRotation>().PlayForward();
 		yield return new WaitForSeconds(12);
@@ -295,6 +298,8 @@ public class TopPage : MonoBehaviour {
 			// Top100 and TopMy set it on that first switch and never fetch again until the type
 			// changes.
 			_topBoth = false;
+			// The place in the old game's list does not hold for the new one.
+			_MyPlace.text = string.Empty;
 			// The tab whose button is hidden is the one on screen: a visible top 100 button means
 			// the personal tab (2) is shown, so that list is fetched first.
 			int _targTab = _btnTop100.activeSelf ?  2 :  1;
@@ -306,19 +311,19 @@ public class TopPage : MonoBehaviour {
 	{
 		string[] split = wwwGet.text.Split('|');
 		
-		// Fewer than four '|'-separated pieces is treated as an error and nothing is redrawn, so a
-		// short but valid list is dropped the same way.
-		if(split.Length < 4)
+		// A reply whose first row lacks the seven row fields is treated as an error and nothing is
+		// redrawn.
+		if(split[0].Split(';').Length < 7)
 		{
 			Debug.Log("error: TopInfo");
 			return;
 		}
 		
-		string[] str = wwwGet.text.Split(',');
+		string[] str = wwwGet.text.Split(new char[] { ',' }, 2);
 		
 		// The reply is "targ,row|row|...": the text before the first comma picks the tab (1 fills
-		// the top 100 grid, anything else the personal grid) and the rest is split into rows by
-		// '|'.
+		// the top 100 grid, anything else the personal grid) and the rest, commas in names
+		// included, is split into rows by '|'.
 		int targ = int.Parse( str[0] );	
 		str = str[1].Split('|');	
 		
@@ -334,8 +339,8 @@ public class TopPage : MonoBehaviour {
 		foreach (string s in str)
 		{
 			// Existing rows are reused in child order and new ones are only added when the reply
-			// has more rows than the grid; extra old rows from a longer earlier reply are left in
-			// place with their old data.
+			// has more rows than the grid; extra old rows from a longer earlier reply are removed
+			// below.
 			Transform _item = (checker || it >= newGridTranform.Count) ?  AddItemToTops(grider, sView).transform :  newGridTranform[it];
 			
 			// Each row is "place;id;name;avatar;level;progress;max", read by index 0 to 6; a row
@@ -355,8 +360,7 @@ public class TopPage : MonoBehaviour {
 			{	
 				
 				_item.FindChild("bgSelect").gameObject.SetActive(true);						
-				// Only rows carrying our own id set this label, so it keeps its previous text when
-				// the player is not in the list.
+				// Only rows carrying our own id set this label.
 				_MyPlace.text = "Вы на " + sItems[0];
 			}
 			else
@@ -385,6 +389,8 @@ public class TopPage : MonoBehaviour {
 			// yields infinity or NaN.
 			_item.FindChild("ProgressBar").FindChild("fg").GetComponent<UISprite>().fillAmount = float.Parse(sItems[5]) / float.Parse(sItems[6]);
 		}			
+		for(; it < newGridTranform.Count; it++)
+			Destroy(newGridTranform[it].gameObject);
 		grider.Reposition();
 		sView.ResetPosition();
 	}

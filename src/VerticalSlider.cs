@@ -147,15 +147,15 @@ public class VerticalSlider : MonoBehaviour
 
     public string GetNextRightItem()
     {
-        if (currentItem == null)
+        if (currentItem == null || currentItem.rightItem == null)
             return string.Empty;
-        return currentItem.name;
+        return currentItem.rightItem.name;
     }
 
     public string GetNextLeftItem()
     {
-        if (currentItem == null)
+        if (currentItem == null || currentItem.leftItem == null)
             return string.Empty;
-        return currentItem.name;
+        return currentItem.leftItem.name;
     }
 }

@@ -43,8 +43,10 @@ public class ComponentTests : LobbyTest
     public void Job22_SliderDragArrowsImmediateAndToStart()
     {
         Host h = Mobile();
+        VerticalSlider slider = h.Find(Slider).GetComponent<VerticalSlider>();
         Assert.Equal(new[] { 0f, 480f, 1100f }, CardsX(h));
         Assert.Equal(new[] { false, true }, Arrows(h));
+        Assert.Equal(("Item2", ""), (slider.GetNextRightItem(), slider.GetNextLeftItem()));
         h.Execute("drag " + Slider + " -3 0");            // jitter under 5 units
         h.Execute("drag " + Slider + " 20 0");            // past the first card
         Assert.Equal(new[] { 0f, 480f, 1100f }, CardsX(h));
@@ -54,6 +56,7 @@ public class ComponentTests : LobbyTest
         h.Execute("wait 0.5");
         Assert.Equal(new[] { -480f, 0f, 480f }, CardsX(h));
         Assert.Equal(new[] { true, true }, Arrows(h));
+        Assert.Equal(("Item3", "Item1"), (slider.GetNextRightItem(), slider.GetNextLeftItem()));
         h.Execute("drag " + Slider + " -20 0");
         h.Execute("wait 0.5");
         h.Execute("drag " + Slider + " -20 0");           // past the last card

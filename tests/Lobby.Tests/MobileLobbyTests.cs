@@ -208,6 +208,10 @@ public class MobileLobbyTests : LobbyTest
         Mgr._Messager.CheckMsgs(true);
         h.Execute("wait 4");
         Assert.True(Requests("message/get_list") + Requests("user/message_count") > polls);
+        Mgr._Messager.CheckMsgs(true);                       // while they run: replaced, not doubled
+        polls = Requests("message/get_list") + Requests("user/message_count");
+        h.Execute("wait 20");
+        Assert.Equal(4, Requests("message/get_list") + Requests("user/message_count") - polls);
         Assert.Empty(Errors());
     }
 

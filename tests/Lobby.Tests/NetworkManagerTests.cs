@@ -368,5 +368,14 @@ public class NetworkManagerTests : LobbyTest
         Assert.Empty(Net("TableExit 101"));
         Assert.Empty(Net("PayRandomGameCanselTable 101 100 2"));
         Assert.Equal(new[] { 9, 9 }, Slots());
+
+        // a table while queued: the queue's exit fails, so no table is asked for, now or later
+        Net("SaveTableType -1");
+        Net("TableAddNew 9 2 50");
+        Server.Start(new System.Uri(Server.Url).Port);
+        Assert.Equal(new[] { "ok" }, Net("CancelRandomGame"));
+        _host.Execute("wait 2");
+        Assert.Empty(Replies("TableAddNew"));
+        Assert.Equal(new[] { -1, -1 }, Slots());
     }
 }

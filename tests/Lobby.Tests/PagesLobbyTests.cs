@@ -105,6 +105,13 @@ public class PagesLobbyTests : LobbyTest
         X("wait 1");
         Assert.True(On(N + "btnRun") && On(N + "bet"));
         lock (Server.State) Assert.DoesNotContain(Server.State.Queues, q => q.Users.Contains(1));
+        int checks = 0;
+        Server.OnRequest = r => { if (r.StartsWith("games/main/games_check")) checks++; };
+        Go(N + "btnRun").SendMessage("OnClick");             // cancelled in the same frame, before games_go's reply
+        Go(N + "btnCansel").SendMessage("OnClick");
+        X("wait 2");
+        Assert.Equal(0, checks);
+        lock (Server.State) Assert.DoesNotContain(Server.State.Queues, q => q.Users.Contains(1));
         X("click " + N + "btnRun");
         X("wait 2.1");
         Assert.Equal("0:02", Txt(N + "randomGame/txtTimer"));
@@ -178,7 +185,9 @@ public class PagesLobbyTests : LobbyTest
         X("wait 2");
         Transform cat = Go(C + "catalogue/grid").transform;
         Assert.Equal(7, cat.childCount);
-        X("click " + C + "catalogue/grid/7,Car");
+        X("click " + C + "catalogue/grid/1,Rose");
+        X("click " + C + "catalogue/grid/7,Car");            // the new choice takes the only cell
+        Assert.Equal(Vector3.zero, Go(S + "sendView/grid/7,Car").transform.localPosition);
         X("wait 1");
         Assert.Equal("1000", Txt(S + "btnSend/txtPrize"));
         X("click " + U + "btnPlus");
@@ -351,10 +360,28 @@ public class PagesLobbyTests : LobbyTest
         Transform row = grid.GetChild(0);
         Assert.Equal(("1/2", false, "Gleb"), (row.Find("txtPlayers").GetComponent<UILabel>().text, row.Find("icoBet").gameObject.activeSelf,
             row.Find("0/login").GetComponent<UILabel>().text));
+        Seed(s => { GameServer.Table t = s.Tables.First(x => x.Id == 103); t.Seats = 3; t.Users[2] = 3; });
+        X("wait 4");                                         // a seat the row hid is taken now
+        Assert.Equal(("2/3", true), (row.Find("txtPlayers").GetComponent<UILabel>().text, row.Find("2").gameObject.activeSelf));
         Seed(s => s.Tables.RemoveAll(t => t.Type == 9));
         X("wait 4");
         Assert.Equal(0, grid.childCount);
         Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void TableSwitch_RefusedJoinStillLeavesTheOldTable()
+    {
+        Lobby();
+        Game(9, "btnTables");
+        X("wait 2.5");
+        X("click " + G + "/2,101,0/btn");
+        Seed(s => s.Tables.First(t => t.Id == 103).Users[1] = 5);   // 103 is full now
+        X("click " + G + "/2,103,0");
+        X("click " + T + "tab02/btnJoin");
+        X("wait 0.1");
+        Assert.Null(TableOf(1));
+        Assert.True(On(T + "tab02/btnNewTable") && !On(T + "tab02/btnCancel"));
     }
 
     [Theory]
@@ -378,16 +405,26 @@ public class PagesLobbyTests : LobbyTest
     [Fact]
     public void TopInfo_RowsAndShortReplyDropped()
     {
+        User(1).Login = "Anna, Jr";
         Tops();
         Transform me = Go(M + "scrollTop100/grid/1").transform;
-        Assert.Equal(("Anna", "7", "340/500"), (me.Find("info/lbl_name").GetComponent<UILabel>().text,
+        Assert.Equal(("Anna, Jr", "7", "340/500"), (me.Find("info/lbl_name").GetComponent<UILabel>().text,
             me.Find("Level/txtNum").GetComponent<UILabel>().text, me.Find("ProgressBar/txtPercent").GetComponent<UILabel>().text));
         Assert.Equal(0.68f, me.Find("ProgressBar/fg").GetComponent<UISprite>().fillAmount, 3);
         Assert.Equal(4, me.Find("info/avatar/Texture").GetComponent<UITexture>().mainTexture.width);  // downloaded, not the 2x2 default
-        Seed(s => s.Users.RemoveAll(u => u.Id > 3));        // three rows now
+        int pick = Txt(K + "header/lblGameName") == "Домино" ? 0 : 17;
+        Seed(s => s.Users.RemoveAll(u => u.Id > 4));        // another game with four rows
+        TopPage.Instance.gamesListGrid.transform.GetChild(pick).gameObject.SendMessage("OnClick");
+        X("wait 1");
+        Assert.Equal(4, Go(M + "scrollTop100/grid").transform.childCount);
+        Seed(s => s.Users.RemoveAll(u => u.Id > 3));        // three rows
         X("click " + M + "btnTopMy");
         X("wait 1");
-        Assert.Equal(0, Go(M + "scrollTopMy/grid").transform.childCount);
+        Assert.Equal(3, Go(M + "scrollTopMy/grid").transform.childCount);
+        User(1).Hash = "gone";                               // auth_error for the next game: dropped
+        TopPage.Instance.gamesListGrid.transform.GetChild(17 - pick).gameObject.SendMessage("OnClick");
+        X("wait 1");
+        Assert.Equal(3, Go(M + "scrollTopMy/grid").transform.childCount);
         Assert.Contains("error: TopInfo", EngineHost.Log);
     }
 
