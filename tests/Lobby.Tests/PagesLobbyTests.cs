@@ -19,6 +19,7 @@ public class PagesLobbyTests : LobbyTest
     void Lobby(string hash = "test1") { H = Start("pages", hash); X("wait 2"); }
     void Game(int type, string tab) { X("call UIRoot OnClickGame " + type); X("click " + P + tab); }
     void Tops() { UnityEngine.Random.seed = 7; Lobby(); X("click " + P + "btnTops"); X("wait 2"); }
+    void TopGame(int child) { TopPage.Instance.gamesListGrid.transform.GetChild(child).gameObject.SendMessage("OnClick"); X("wait 1"); }
     GameServer.Table TableOf(int user) { lock (Server.State) return Server.State.Tables.FirstOrDefault(t => t.Users.Contains(user)); }
     void Seed(Action<GameServer.State> change) { lock (Server.State) change(Server.State); }
 
@@ -76,8 +77,7 @@ public class PagesLobbyTests : LobbyTest
         Assert.False(On(M));
         string before = Txt(K + "header/lblGameName");
         int pick = before == "Домино" ? 0 : 17;    // Domino, or Chess
-        TopPage.Instance.gamesListGrid.transform.GetChild(pick).gameObject.SendMessage("OnClick");
-        X("wait 1");
+        TopGame(pick);
         Assert.Equal(pick == 17 ? ("Домино", "preDomino") : ("Шахматы", "preChess"),
             (Txt(K + "header/lblGameName"), Go(K + "header/imgGameType").GetComponent<UISprite>().spriteName));
         Assert.True(On(M));
@@ -414,16 +414,14 @@ public class PagesLobbyTests : LobbyTest
         Assert.Equal(4, me.Find("info/avatar/Texture").GetComponent<UITexture>().mainTexture.width);  // downloaded, not the 2x2 default
         int pick = Txt(K + "header/lblGameName") == "Домино" ? 0 : 17;
         Seed(s => s.Users.RemoveAll(u => u.Id > 4));        // another game with four rows
-        TopPage.Instance.gamesListGrid.transform.GetChild(pick).gameObject.SendMessage("OnClick");
-        X("wait 1");
+        TopGame(pick);
         Assert.Equal(4, Go(M + "scrollTop100/grid").transform.childCount);
         Seed(s => s.Users.RemoveAll(u => u.Id > 3));        // three rows
         X("click " + M + "btnTopMy");
         X("wait 1");
         Assert.Equal(3, Go(M + "scrollTopMy/grid").transform.childCount);
         User(1).Hash = "gone";                               // auth_error for the next game: dropped
-        TopPage.Instance.gamesListGrid.transform.GetChild(17 - pick).gameObject.SendMessage("OnClick");
-        X("wait 1");
+        TopGame(17 - pick);
         Assert.Equal(3, Go(M + "scrollTopMy/grid").transform.childCount);
         Assert.Contains("error: TopInfo", EngineHost.Log);
     }
