@@ -11,20 +11,19 @@ public class Image : MonoBehaviour
         Color[] oldpixels = oldTexture.GetPixels ();
         Color[] newPixels = new Color[width * height];
 
-        float xr = 1f / ((float)width / (float)(oldTexture.width - 1));
-        float yr = 1f / ((float)height / (float)(oldTexture.height - 1));
+        float xr = 1f / (width / (float)(oldTexture.width - 1));
+        float yr = 1f / (height / (float)(oldTexture.height - 1));
 
         int oldTextureWidth = oldTexture.width;
-        int width2 = width;
         for (int y = 0; y < height; y++) {
-            int num = Mathf.FloorToInt ((float)y * yr);
-            int num2 = num * oldTextureWidth;
-            int num3 = (num + 1) * oldTextureWidth;
-            int num4 = y * width2;
-            for (int x = 0; x < width2; x++) {
-                int num5 = Mathf.FloorToInt ((float)x * xr);
-                float v = (float)x * xr - (float)num5;
-                newPixels[num4 + x] = colorLerpUnclamped (colorLerpUnclamped (oldpixels[num2 + num5], oldpixels[num2 + num5 + 1], v), colorLerpUnclamped (oldpixels[num3 + num5], oldpixels[num3 + num5 + 1], v), (float)y * yr - (float)num);
+            int srcY = Mathf.FloorToInt (y * yr);
+            int srcRow = srcY * oldTextureWidth;
+            int srcNextRow = (srcY + 1) * oldTextureWidth;
+            int newRow = y * width;
+            for (int x = 0; x < width; x++) {
+                int srcX = Mathf.FloorToInt (x * xr);
+                float v = x * xr - srcX;
+                newPixels[newRow + x] = colorLerpUnclamped (colorLerpUnclamped (oldpixels[srcRow + srcX], oldpixels[srcRow + srcX + 1], v), colorLerpUnclamped (oldpixels[srcNextRow + srcX], oldpixels[srcNextRow + srcX + 1], v), y * yr - srcY);
             }
         }
 
