@@ -249,7 +249,7 @@ public class MainMenuPage : MonoBehaviour
                 int numDayPro = int.Parse(strBl[5]);
                 // A pro-days value of 0 or more marks the account as pro, and -1 marks it as not
                 // pro.
-                _mManager._proAcc = numDayPro > -1 ? true : false;
+                _mManager._proAcc = numDayPro > -1;
 
                 _mManager._myFishkas = int.Parse(strBl[4]);
 

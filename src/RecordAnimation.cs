@@ -108,15 +108,15 @@ public class RecordAnimation : MonoBehaviour
         if (isRecording)
         {
             // One key per physics step. With fixedDeltaTime at 0.02 that is 50 keys per second.
-            posXCurve.AddKey(nowTime, (float)_trAnimObj.localPosition.x);
-            posYCurve.AddKey(nowTime, (float)_trAnimObj.localPosition.y);
-            posZCurve.AddKey(nowTime, (float)_trAnimObj.localPosition.z);
+            posXCurve.AddKey(nowTime, _trAnimObj.localPosition.x);
+            posYCurve.AddKey(nowTime, _trAnimObj.localPosition.y);
+            posZCurve.AddKey(nowTime, _trAnimObj.localPosition.z);
             // Rotation is stored as raw quaternion components, one curve each, rather than as
             // Euler angles.
-            rotXCurve.AddKey(nowTime, (float)_trAnimObj.localRotation.x);
-            rotYCurve.AddKey(nowTime, (float)_trAnimObj.localRotation.y);
-            rotZCurve.AddKey(nowTime, (float)_trAnimObj.localRotation.z);
-            rotWCurve.AddKey(nowTime, (float)_trAnimObj.localRotation.w);
+            rotXCurve.AddKey(nowTime, _trAnimObj.localRotation.x);
+            rotYCurve.AddKey(nowTime, _trAnimObj.localRotation.y);
+            rotZCurve.AddKey(nowTime, _trAnimObj.localRotation.z);
+            rotWCurve.AddKey(nowTime, _trAnimObj.localRotation.w);
             nowTime += Time.fixedDeltaTime;
         }
     }

@@ -1049,7 +1049,7 @@ public class TablesPage : MonoBehaviour {
 						GlobalData.game_ss_type == 19 ? preferanceGame : //преферанс
 		                GlobalData.game_ss_type == 15 ? kingGame : bridgeGame);
 		if (tr.name == chessGame.name || tr.name == cornerGame.name) {
-			bool corner = tr.name == cornerGame.name ? true : false;
+			bool corner = tr.name == cornerGame.name;
 			tr = tr.name == chessGame.name ? chessGame.FindChild("btnConventions").FindChild("back") : cornerGame.FindChild("btnConventions").FindChild("back");
 			int raiting = tr.FindChild("btnRating").GetComponent<UIToggle>().value ? 1 : 0;
 			UIPopupList select = tr.FindChild("listMatches").GetComponent<UIPopupList>();
@@ -1849,7 +1849,7 @@ public class TablesPage : MonoBehaviour {
 				_txtFishkaFree.text = "Готово. Заберите фишки в магазине!";
 				yield break;
 			}
-			System.TimeSpan span = System.TimeSpan.FromSeconds ((double)_timeStarting);
+			System.TimeSpan span = System.TimeSpan.FromSeconds (_timeStarting);
 			// Hours come from TimeSpan.Hours, so counts of a day or more lose the days, e.g. 90000
 			// s shows 01:00:00.
 			_txtFishkaFree.text = string.Format ("{0:D2}:{1:D2}:{2:D2}", span.Hours, span.Minutes, span.Seconds);

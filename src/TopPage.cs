@@ -327,11 +327,11 @@ public class TopPage : MonoBehaviour {
 		int targ = int.Parse( str[0] );	
 		str = str[1].Split('|');	
 		
-		UIGrid grider = targ == 1 ? gridTop100 : gridTopMy;
+		UIGrid grid = targ == 1 ? gridTop100 : gridTopMy;
 		UIScrollView sView = targ == 1 ? scrollTop100 : scrollTopMy;
-		List<Transform> newGridTranform = grider.GetAllChildList();
+		List<Transform> gridRows = grid.GetAllChildList();
 
-		bool checker = newGridTranform.Count == 0 ?  true :  false;
+		bool gridEmpty = gridRows.Count == 0;
 		
 		
 		int it = 0;
@@ -341,7 +341,7 @@ public class TopPage : MonoBehaviour {
 			// Existing rows are reused in child order and new ones are only added when the reply
 			// has more rows than the grid; extra old rows from a longer earlier reply are removed
 			// below.
-			Transform _item = (checker || it >= newGridTranform.Count) ?  AddItemToTops(grider, sView).transform :  newGridTranform[it];
+			Transform _item = (gridEmpty || it >= gridRows.Count) ?  AddItemToTops(grid, sView).transform :  gridRows[it];
 			
 			// Each row is "place;id;name;avatar;level;progress;max", read by index 0 to 6; a row
 			// with fewer fields throws here or below.
@@ -389,9 +389,9 @@ public class TopPage : MonoBehaviour {
 			// yields infinity or NaN.
 			_item.FindChild("ProgressBar").FindChild("fg").GetComponent<UISprite>().fillAmount = float.Parse(sItems[5]) / float.Parse(sItems[6]);
 		}			
-		for(; it < newGridTranform.Count; it++)
-			Destroy(newGridTranform[it].gameObject);
-		grider.Reposition();
+		for(; it < gridRows.Count; it++)
+			Destroy(gridRows[it].gameObject);
+		grid.Reposition();
 		sView.ResetPosition();
 	}
 	

@@ -683,9 +683,9 @@ public class UIScreenManager : MonoBehaviour
 
         int dateEnd = System.Int32.Parse(sAdmitted[5]);
         bool oldPro = _mManager._proAcc;
-        // Any end value of -1 or more marks the account as pro. The labels are updated only when
+        // Any end value of 0 or more marks the account as pro. The labels are updated only when
         // the status flips.
-        _mManager._proAcc = (dateEnd > -1 ? true : false);
+        _mManager._proAcc = dateEnd > -1;
         if (oldPro != _mManager._proAcc)
         {
             UIScreenMain.runtime.lbl_playerName_Pro.text = (_mManager._proAcc ? "PRO" : string.Empty);
