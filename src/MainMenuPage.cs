@@ -27,8 +27,8 @@ public class MainMenuPage : MonoBehaviour
     TweenPosition       _tweenPosHelp;
     bool                _bOpenCloseHelp;
     public GameObject   _modalRules;
-    TweenPosition       _tweenPoslRules;
-    bool                _bOpenCloselRules;
+    TweenPosition       _tweenPosRules;
+    bool                _bOpenCloseRules;
     public List<GameObject> _gameBoard;
     public List<GameObject> _gameCards;
     public List<UILabel>    _txtNumPlayers;
@@ -47,23 +47,23 @@ public class MainMenuPage : MonoBehaviour
         Instance = this;
         // The MainManager is looked up by tag first, so one that already exists is reused and a
         // new copy is made from the prefab only when none is found.
-        var swallMainManager = GameObject.FindGameObjectWithTag("MainManager");
-        if (swallMainManager == null)
-            swallMainManager = Instantiate(mainManagerPrefab) as GameObject;
-        swallMainManager.name = "MainManager";
-        _mManager = swallMainManager.GetComponent<MainManager>();
+        var goMainManager = GameObject.FindGameObjectWithTag("MainManager");
+        if (goMainManager == null)
+            goMainManager = Instantiate(mainManagerPrefab) as GameObject;
+        goMainManager.name = "MainManager";
+        _mManager = goMainManager.GetComponent<MainManager>();
         // The page is recorded on the manager here; UserInfo reads it to pick its polling
         // interval.
         _mManager._page = GlobalData.PAGES.MainMenu;
 
-        GameObject comNetWork = GameObject.FindGameObjectWithTag("NetworkManager");
-        if (comNetWork == null)
+        GameObject goNetworkManager = GameObject.FindGameObjectWithTag("NetworkManager");
+        if (goNetworkManager == null)
             Instantiate(PrefabNetworkManager);
 
         // Both panels must carry a TweenPosition; the open and close methods use these without a
         // null check.
         _tweenPosHelp = _modalHelp.GetComponent<TweenPosition>();
-        _tweenPoslRules = _modalRules.GetComponent<TweenPosition>();
+        _tweenPosRules = _modalRules.GetComponent<TweenPosition>();
     }
 
     public void GotoEmptyScene()
@@ -298,11 +298,11 @@ public class MainMenuPage : MonoBehaviour
     // ##################################################################################
     public void OpenRules()
     {
-        _bOpenCloselRules = false;
+        _bOpenCloseRules = false;
         _modalRules.transform.position = new Vector3(0f, Screen.height, 0f);
-        _tweenPoslRules.from = new Vector3(0f, Screen.height, 0f);
-        _tweenPoslRules.to = Vector3.zero;
-        _tweenPoslRules.PlayForward();
+        _tweenPosRules.from = new Vector3(0f, Screen.height, 0f);
+        _tweenPosRules.to = Vector3.zero;
+        _tweenPosRules.PlayForward();
         SoundManager.Instance.OpenWindow();
         _modalRules.SetActive(true);
 
@@ -413,11 +413,11 @@ public class MainMenuPage : MonoBehaviour
 
     public void ClothRules()
     {
-        _bOpenCloselRules = true;
-        _tweenPoslRules.ResetToBeginning();
-        _tweenPoslRules.from = _modalRules.transform.position;
-        _tweenPoslRules.to = new Vector3(0f, Screen.height, 0f);
-        _tweenPoslRules.PlayForward();
+        _bOpenCloseRules = true;
+        _tweenPosRules.ResetToBeginning();
+        _tweenPosRules.from = _modalRules.transform.position;
+        _tweenPosRules.to = new Vector3(0f, Screen.height, 0f);
+        _tweenPosRules.PlayForward();
     }
     // ##################################################################################
 
@@ -436,12 +436,12 @@ public class MainMenuPage : MonoBehaviour
 
     public void FinishTweenPosRules()
     {
-        _tweenPoslRules.enabled = false;
-        if (_bOpenCloselRules)
+        _tweenPosRules.enabled = false;
+        if (_bOpenCloseRules)
         {
             _modalRules.SetActive(false);
-            _bOpenCloselRules = false;
-            _tweenPoslRules.ResetToBeginning();
+            _bOpenCloseRules = false;
+            _tweenPosRules.ResetToBeginning();
         }
     }
 
