@@ -1152,10 +1152,10 @@ public class NetworkManager : MonoBehaviour
     /// </summary>
     public void GameExit(NetworkManager.NewRequestEventHandler funcAction)
     {
-        StartCoroutine(GameCheckingEnd(funcAction));
+        StartCoroutine(GameExiting(funcAction));
     }
 
-    private IEnumerator GameCheckingEnd(NewRequestEventHandler funcAction)
+    private IEnumerator GameExiting(NewRequestEventHandler funcAction)
     {
         if (_mManager == null)
             yield break;

@@ -820,14 +820,14 @@ public class TablesPage : MonoBehaviour {
 				
 				Transform tr = obj.transform;
 				
-				int intTrN = int.Parse (info [0]);
+				int tableId = int.Parse (info [0]);
 				
 				tr.FindChild ("btn").gameObject.SetActive (true);
 				
 				// Button text: "Встать" (stand up) on the player's own table, "Смотреть" (watch)
 				// on a full table while free, "Сесть" (sit) on an open table. It is hidden on
 				// other tables while seated.
-				if (_idMyTable == intTrN) {
+				if (_idMyTable == tableId) {
 					tr.FindChild ("btn").FindChild ("txt").GetComponent<UILabel> ().text = "Встать";
 				} else if (info [2] == info [1] && _idMyTable == -1) {
 					obj.transform.FindChild ("btn").FindChild ("txt").GetComponent<UILabel> ().text = "Смотреть";
@@ -856,9 +856,9 @@ public class TablesPage : MonoBehaviour {
 						tr.FindChild (j.ToString ()).gameObject.SetActive (true);
 						
 						// id -1 means the user is not cached. The row is filled later by
-						// ReadUsedInfo, keyed by the seat index the server sends back.
+						// ReadUserInfo, keyed by the seat index the server sends back.
 						if (uData.id == -1) {
-							NetworkManager.Instance.UserGetInfo (ReadUsedInfo, idUser, tr, j);
+							NetworkManager.Instance.UserGetInfo (ReadUserInfo, idUser, tr, j);
 						} else {
 							// Only the first word of the login is shown.
 							string[] logParse = uData.login.Split (' ');
@@ -1860,7 +1860,7 @@ public class TablesPage : MonoBehaviour {
 	/// Reply "seat;userId;login;avatarPath". A single field means no data. The seat index picks the
 	/// child under the row.
 	/// </summary>
-	private void ReadUsedInfo (object sender, AnswerWebParams wwwGet, Transform trTable)
+	private void ReadUserInfo (object sender, AnswerWebParams wwwGet, Transform trTable)
 	{
 		//0-#место; 1-id;2-логин;3-путь ава	
 		string[] answer = wwwGet.text.Split (new char[]{';'});
