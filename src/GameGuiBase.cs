@@ -120,8 +120,7 @@ public abstract class GameGuiBase : MonoBehaviour {
         }
         else {
             trAva.gameObject.SetActive (true);
-            UITexture txtAva = trAva.GetComponent<UITexture> ();
-            return txtAva;
+            return trAva.GetComponent<UITexture> ();
         }
         return null;
     }

@@ -397,8 +397,7 @@ public class TopPage : MonoBehaviour {
 	
 	private GameObject AddItemToTops(UIGrid gride, UIScrollView scrollView)
 	{
-		GameObject _item = NGUITools.AddChild(gride.gameObject, PrefabItemStatisticTop);
-		return _item;
+		return NGUITools.AddChild(gride.gameObject, PrefabItemStatisticTop);
 	}
 	
 	public void Top100()
