@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 22-29: the components of the mobile scene ("Components/…"), and the rules they rest on.</summary>
+/// <summary>The components of the mobile scene ("Components/…"), and the rules they rest on.</summary>
 public class ComponentTests : LobbyTest
 {
     const string Slider = "Components/VerticalSlider";
@@ -37,10 +37,10 @@ public class ComponentTests : LobbyTest
         return t;
     }
 
-    // ---- one test a job ----
+    // ---- what each component does ----
 
     [Fact]
-    public void Job22_SliderDragArrowsImmediateAndToStart()
+    public void SliderDragArrowsImmediateAndToStart()
     {
         Host h = Mobile();
         VerticalSlider slider = h.Find(Slider).GetComponent<VerticalSlider>();
@@ -80,7 +80,7 @@ public class ComponentTests : LobbyTest
     }
 
     [Fact]
-    public void Job23_RecordMotionAndPlayItBack()
+    public void RecordMotionAndPlayItBack()
     {
         Host h = Mobile();
         Transform obj = h.Find("Components/AnimObj").transform;
@@ -115,7 +115,7 @@ public class ComponentTests : LobbyTest
     }
 
     [Fact]
-    public void Job24_SpinnerTurnsOnItsAxisReversedAndAtOnce()
+    public void SpinnerTurnsOnItsAxisReversedAndAtOnce()
     {
         Host h = Mobile();
         GameObject sp = h.Find("Components/Spinner");
@@ -142,7 +142,7 @@ public class ComponentTests : LobbyTest
     }
 
     [Fact]
-    public void Job25_LabelBackgroundFollowsLabel()
+    public void LabelBackgroundFollowsLabel()
     {
         Host h = Mobile();
         UISprite bg = h.Find("Components/LabelBackground/Background").GetComponent<UISprite>();
@@ -159,7 +159,7 @@ public class ComponentTests : LobbyTest
     }
 
     [Fact]
-    public void Job26_ScaleDownloadedAvatar()
+    public void ScaleDownloadedAvatar()
     {
         Host h = Mobile();
         h.Execute("wait 3");
@@ -175,7 +175,7 @@ public class ComponentTests : LobbyTest
     }
 
     [Fact]
-    public void Job27_TransformAndVectorHelpers()
+    public void TransformAndVectorHelpers()
     {
         Host h = Mobile();
         h.Execute("move Components 0 100 0");
@@ -209,7 +209,7 @@ public class ComponentTests : LobbyTest
     }
 
     [Fact]
-    public void Job28_PrizeSlotsOfTheRestoredGame()
+    public void PrizeSlotsOfTheRestoredGame()
     {
         Host h = Start("mobile", "test3");                 // Vera's unfinished chess game comes back
         h.Execute("wait 5");
@@ -231,7 +231,7 @@ public class ComponentTests : LobbyTest
     }
 
     [Fact]
-    public void Job29_CubeHitsAndScreenSize()
+    public void CubeHitsAndScreenSize()
     {
         Host h = Mobile();
         UniWebDemo web = h.Find("Components/WebViewDemo").GetComponent<UniWebDemo>();

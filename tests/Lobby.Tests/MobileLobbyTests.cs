@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Mobile lobby, jobs 1-7 (shared/JOBS.md), through the scene the start builds.</summary>
+/// <summary>Mobile lobby, through the scene the start builds.</summary>
 public class MobileLobbyTests : LobbyTest
 {
     private readonly ConcurrentQueue<string> _requests = new ConcurrentQueue<string>();
@@ -62,10 +62,10 @@ public class MobileLobbyTests : LobbyTest
         return row.transform.FindChild("avatar").FindChild("Texture").GetComponent<UITexture>().mainTexture;
     }
 
-    // ------------------------------------------------------------------ jobs
+    // ------------------------------------------------------------------ flows
 
     [Fact]
-    public void Job1_StartUp_SignsInAndShowsTheSession()
+    public void StartUp_SignsInAndShowsTheSession()
     {
         User(1).ProDays = 30;
         Host h = Lobby();
@@ -87,7 +87,7 @@ public class MobileLobbyTests : LobbyTest
     }
 
     [Fact]
-    public void Job2_Screens_ShowBackOrientationAndHighlight()
+    public void Screens_ShowBackOrientationAndHighlight()
     {
         Host h = Lobby();
         h.Execute("call UIRoot ShowMainPage");
@@ -127,7 +127,7 @@ public class MobileLobbyTests : LobbyTest
     }
 
     [Fact]
-    public void Job3_EscapeQuitAndAccountExit()
+    public void EscapeQuitAndAccountExit()
     {
         Host h = Lobby();
         h.Execute("call UIRoot ShowMainPage");
@@ -154,7 +154,7 @@ public class MobileLobbyTests : LobbyTest
     }
 
     [Fact]
-    public void Job4_UnfinishedGameIsRestoredAndQuitThroughItsGui()
+    public void UnfinishedGameIsRestoredAndQuitThroughItsGui()
     {
         Host h = Lobby("test3"); // Vera is in game 501 (chess)
         BaseGame game = Mgr._mManager._baseGame;
@@ -179,7 +179,7 @@ public class MobileLobbyTests : LobbyTest
     }
 
     [Fact]
-    public void Job5_PrivateMessages_RowsCounterAndPolling()
+    public void PrivateMessages_RowsCounterAndPolling()
     {
         Host h = Lobby();
         h.Execute("wait 10");
@@ -216,7 +216,7 @@ public class MobileLobbyTests : LobbyTest
     }
 
     [Fact]
-    public void Job6_CategoryButtonsSwitchTheRoulette()
+    public void CategoryButtonsSwitchTheRoulette()
     {
         Host h = Lobby();
         h.Execute("call UIRoot ShowMainPage");
@@ -245,7 +245,7 @@ public class MobileLobbyTests : LobbyTest
     }
 
     [Fact]
-    public void Job7_NotificationsAndAndroidId()
+    public void NotificationsAndAndroidId()
     {
         Host h = Lobby();
         var calls = SA_Singleton<AndroidNotificationManager>.Instance.Calls;

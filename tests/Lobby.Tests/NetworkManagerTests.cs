@@ -4,9 +4,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 15-21 (shared/JOBS.md): NetworkManager's calls that the games and screens outside the first
-/// commit make, run on the started mobile scene's NetworkManager through the start's `net` command;
-/// then the matchmaking rules the random and table slots follow.
+/// NetworkManager's calls that the games and screens outside these scripts make, run on the
+/// started mobile scene's NetworkManager through the start's `net` command; then the matchmaking
+/// rules the random and table slots follow.
 /// </summary>
 public class NetworkManagerTests : LobbyTest
 {
@@ -56,10 +56,10 @@ public class NetworkManagerTests : LobbyTest
         lock (Server.State) return Server.State.QueueOf(user);
     }
 
-    // ------------------------------------------------------------------ jobs
+    // ------------------------------------------------------------------ flows
 
     [Fact]
-    public void Job15_LoginRegistrationAndAccountExit()
+    public void LoginRegistrationAndAccountExit()
     {
         User(1).Admin = true;
         Lobby();
@@ -85,7 +85,7 @@ public class NetworkManagerTests : LobbyTest
     }
 
     [Fact]
-    public void Job16_MatchmakingState_QueueTableAndCheck()
+    public void MatchmakingState_QueueTableAndCheck()
     {
         Lobby();
         Net("game_ss_type 9");
@@ -129,7 +129,7 @@ public class NetworkManagerTests : LobbyTest
     }
 
     [Fact]
-    public void Job17_Chat_ReadKeepsTheLastIdAndSkipsNot()
+    public void Chat_ReadKeepsTheLastIdAndSkipsNot()
     {
         Lobby();
 
@@ -164,7 +164,7 @@ public class NetworkManagerTests : LobbyTest
     }
 
     [Fact]
-    public void Job18_Friends_AddRemoveAndAskButNeverOneself()
+    public void Friends_AddRemoveAndAskButNeverOneself()
     {
         Lobby();
         int pairs = Server.State.Friends.Count;
@@ -185,7 +185,7 @@ public class NetworkManagerTests : LobbyTest
     }
 
     [Fact]
-    public void Job19_Profiles_InfoStatisticsHistoryAndSeats()
+    public void Profiles_InfoStatisticsHistoryAndSeats()
     {
         Lobby();
 
@@ -216,7 +216,7 @@ public class NetworkManagerTests : LobbyTest
     }
 
     [Fact]
-    public void Job20_ShopAndGifts()
+    public void ShopAndGifts()
     {
         Lobby();
 
@@ -247,7 +247,7 @@ public class NetworkManagerTests : LobbyTest
     }
 
     [Fact]
-    public void Job21_Games_GuestHistoryExitTopsAndLetters()
+    public void Games_GuestHistoryExitTopsAndLetters()
     {
         Lobby();
 

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The pages lobby's jobs 8-14 (JOBS.md) from the start, and the rules they rest on.</summary>
+/// <summary>The pages lobby from the start, and the rules it rests on.</summary>
 public class PagesLobbyTests : LobbyTest
 {
     const string P = "UIRoot/panelPreload/", T = "UIRoot/panelTables/", N = T + "tabNewGame/",
@@ -23,10 +23,10 @@ public class PagesLobbyTests : LobbyTest
     GameServer.Table TableOf(int user) { lock (Server.State) return Server.State.Tables.FirstOrDefault(t => t.Users.Contains(user)); }
     void Seed(Action<GameServer.State> change) { lock (Server.State) change(Server.State); }
 
-    // ------------------------------------------------------------------ jobs
+    // ------------------------------------------------------------------ flows
 
     [Fact]
-    public void Job08_MainMenu()
+    public void MainMenu_StatsCountsTabsRulesAndHelp()
     {
         Lobby();
         X("wait 3");
@@ -61,7 +61,7 @@ public class PagesLobbyTests : LobbyTest
     }
 
     [Fact]
-    public void Job09_Tops()
+    public void TopsPage_ListsGameChoiceAndGift()
     {
         Tops();
         Transform top = Go(M + "scrollTop100/grid").transform;
@@ -92,7 +92,7 @@ public class PagesLobbyTests : LobbyTest
     }
 
     [Fact]
-    public void Job10_RandomGame()
+    public void RandomGame_BetRunCancelAndStart()
     {
         Lobby();
         Game(13, "btnRandom");
@@ -122,7 +122,7 @@ public class PagesLobbyTests : LobbyTest
     }
 
     [Fact]
-    public void Job11_Tables()
+    public void Tables_JoinLeaveCreateSwitchAndStart()
     {
         Lobby();
         Game(9, "btnTables");
@@ -159,7 +159,7 @@ public class PagesLobbyTests : LobbyTest
     [InlineData(-1, false, false)]
     [InlineData(30, false, true)]
     [InlineData(-1, true, true)]
-    public void Job12_WatchingIsForProOrAdmin(int proDays, bool admin, bool watches)
+    public void WatchingIsForProOrAdmin(int proDays, bool admin, bool watches)
     {
         User(1).ProDays = proDays;
         User(1).Admin = admin;
@@ -176,7 +176,7 @@ public class PagesLobbyTests : LobbyTest
     }
 
     [Fact]
-    public void Job13_Gifts()
+    public void Gifts_ChooseRecipientAndSend()
     {
         UnityEngine.Random.seed = 7;
         Lobby();
@@ -220,7 +220,7 @@ public class PagesLobbyTests : LobbyTest
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
-    public void Job14_AdminLogAfterLevelReload(bool admin)
+    public void AdminLogAfterLevelReload(bool admin)
     {
         User(1).Admin = admin;
         Lobby();
