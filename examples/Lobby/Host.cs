@@ -238,9 +238,9 @@ public class Host
     {
         string[] p = (line ?? string.Empty).Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
         if (p.Length == 0) return string.Empty;
-        string cmd = p[0], a1 = p.Length > 1 ? p[1] : null, rest = p.Length > 2 ? p[2] : null;
+        string cmd = p[0], first = p.Length > 1 ? p[1] : null, rest = p.Length > 2 ? p[2] : null;
         string output;
-        try { output = Run(cmd, a1, rest); }
+        try { output = Run(cmd, first, rest); }
         catch (Exception e) { output = "error: " + e.GetBaseException().Message; }
         if (cmd != "wait" && cmd != "key" && cmd != "gui" && cmd != "log" && cmd != "show" && cmd != "plugins") EngineHost.Step();
         if (EngineHost.QuitRequested && !_quitSeen) { _quitSeen = true; output += "\n(application quit requested)"; }
@@ -248,52 +248,52 @@ public class Host
         return output;
     }
 
-    private string Run(string cmd, string a1, string rest)
+    private string Run(string cmd, string first, string rest)
     {
         switch (cmd)
         {
             case "click":
-                if (rest != null) return Call(a1, rest.Split(' ')[0], rest.Contains(" ") ? rest.Substring(rest.IndexOf(' ') + 1) : null);
+                if (rest != null) return Call(first, rest.Split(' ')[0], rest.Contains(" ") ? rest.Substring(rest.IndexOf(' ') + 1) : null);
             {
-                GameObject go = Need(a1);
+                GameObject go = Need(first);
                 go.SendMessage("OnClick");
-                return "clicked " + a1 + (go.activeInHierarchy ? "" : " (inactive)");
+                return "clicked " + first + (go.activeInHierarchy ? "" : " (inactive)");
             }
             case "call":
             {
                 string[] r = (rest ?? string.Empty).Split(new[] { ' ' }, 2);
-                return Call(a1, r[0], r.Length > 1 ? r[1] : null);
+                return Call(first, r[0], r.Length > 1 ? r[1] : null);
             }
             case "type":
-                Need(a1).GetComponent<UIInput>().value = rest ?? string.Empty;
-                return a1 + " = " + (rest ?? string.Empty);
+                Need(first).GetComponent<UIInput>().value = rest ?? string.Empty;
+                return first + " = " + (rest ?? string.Empty);
             case "submit":
             {
-                UIInput input = Need(a1).GetComponent<UIInput>();
+                UIInput input = Need(first).GetComponent<UIInput>();
                 EventDelegate.Execute(input.onSubmit);
-                return "submitted " + a1;
+                return "submitted " + first;
             }
             case "drag":
             {
                 string[] d = (rest ?? "0 0").Split(' ');
-                Need(a1).SendMessage("OnDrag", new Vector2(float.Parse(d[0], System.Globalization.CultureInfo.InvariantCulture),
+                Need(first).SendMessage("OnDrag", new Vector2(float.Parse(d[0], System.Globalization.CultureInfo.InvariantCulture),
                     float.Parse(d.Length > 1 ? d[1] : "0", System.Globalization.CultureInfo.InvariantCulture)));
-                return "dragged " + a1;
+                return "dragged " + first;
             }
             case "move":
             {
                 string[] d = (rest ?? "0 0").Split(' ');
                 Func<int, float> f = i => i < d.Length ? float.Parse(d[i], System.Globalization.CultureInfo.InvariantCulture) : 0f;
-                Need(a1).transform.localPosition = new Vector3(f(0), f(1), f(2));
-                return "moved " + a1;
+                Need(first).transform.localPosition = new Vector3(f(0), f(1), f(2));
+                return "moved " + first;
             }
             case "key":
-                EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), a1, true));
+                EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), first, true));
                 EngineHost.Step();
-                return "key " + a1;
+                return "key " + first;
             case "gui":
             {
-                string label = rest == null ? a1 : a1 + " " + rest;
+                string label = rest == null ? first : first + " " + rest;
                 EngineHost.AnswerGuiButton(label);
                 EngineHost.Step();
                 return "gui " + label;
@@ -301,24 +301,24 @@ public class Host
             case "hit":
             {
                 GameObject b = Need(rest);
-                EngineHost.Collide(Need(a1), b);
-                return "hit " + a1 + " " + rest;
+                EngineHost.Collide(Need(first), b);
+                return "hit " + first + " " + rest;
             }
             case "wait":
             {
-                float s = float.Parse(a1 ?? "1", System.Globalization.CultureInfo.InvariantCulture);
+                float s = float.Parse(first ?? "1", System.Globalization.CultureInfo.InvariantCulture);
                 EngineHost.Run(s);
-                return "waited " + a1 + " s";
+                return "waited " + first + " s";
             }
             case "show":
             {
                 StringBuilder sb = new StringBuilder();
-                Show(Need(rest == null ? a1 : a1 + " " + rest).transform, 0, sb);
+                Show(Need(rest == null ? first : first + " " + rest).transform, 0, sb);
                 return sb.ToString().TrimEnd('\n');
             }
             case "set":
             {
-                string all = a1 + " " + rest;
+                string all = first + " " + rest;
                 string path = all.Substring(0, all.LastIndexOf(' ')), v = all.Substring(all.LastIndexOf(' ') + 1);
                 GameObject go = Need(path);
                 if (go.GetComponent<UIScrollBar>() != null) go.GetComponent<UIScrollBar>().value = float.Parse(v, System.Globalization.CultureInfo.InvariantCulture);
@@ -329,8 +329,8 @@ public class Host
                 return path + " = " + v;
             }
             case "level":
-                Application.LoadLevel(a1);
-                return "loading level " + a1;
+                Application.LoadLevel(first);
+                return "loading level " + first;
             case "log":
                 return Log();
             case "plugins":
@@ -353,15 +353,15 @@ public class Host
                 return "quit";
             case "net":
             {
-                // NetworkManager.Instance.<a1>(args); each callback logs "net <a1> -> <text>"; 0.1 s runs, then the slots show
+                // NetworkManager.Instance.<first>(args); each callback logs "net <first> -> <text>"; 0.1 s runs, then the slots show
                 int before = EngineHost.Log.Count;
-                NetworkManager.NewRequestEventHandler cb = (o, r) => Debug.Log("net " + a1 + " -> " + r.text);
-                NetworkManager.NewRequestObjectHandler cbTr = (o, r, tr) => Debug.Log("net " + a1 + " -> " + r.text);
-                FieldInfo global = typeof(GlobalData).GetField(a1 ?? string.Empty); // the callers' game: net game_ss_type 9, net game_ss_idnt 501
+                NetworkManager.NewRequestEventHandler cb = (o, r) => Debug.Log("net " + first + " -> " + r.text);
+                NetworkManager.NewRequestObjectHandler cbTr = (o, r, tr) => Debug.Log("net " + first + " -> " + r.text);
+                FieldInfo global = typeof(GlobalData).GetField(first ?? string.Empty); // the callers' game: net game_ss_type 9, net game_ss_idnt 501
                 bool set;
                 object v = global == null ? null : Convert(rest ?? string.Empty, global.FieldType, false, out set);
-                if (global != null) { if (v != null) global.SetValue(null, v); return "GlobalData." + a1 + " = " + global.GetValue(null); }
-                foreach (MethodInfo m in typeof(NetworkManager).GetMethods().Where(x => x.Name == a1))
+                if (global != null) { if (v != null) global.SetValue(null, v); return "GlobalData." + first + " = " + global.GetValue(null); }
+                foreach (MethodInfo m in typeof(NetworkManager).GetMethods().Where(x => x.Name == first))
                 {
                     ParameterInfo[] ps = m.GetParameters();
                     ParameterInfo[] given = ps.Where(x => !typeof(Delegate).IsAssignableFrom(x.ParameterType)).ToArray();
@@ -379,11 +379,11 @@ public class Host
                     object ret = m.Invoke(NetworkManager.Instance, values);
                     EngineHost.Run(0.1f);
                     NetworkManager nm = NetworkManager.Instance;
-                    return string.Join("\n", new[] { "called NetworkManager." + a1 + "(" + rest + ")" + (m.ReturnType == typeof(void) ? "" : " = " + ret) }
+                    return string.Join("\n", new[] { "called NetworkManager." + first + "(" + rest + ")" + (m.ReturnType == typeof(void) ? "" : " = " + ret) }
                         .Concat(EngineHost.Log.Skip(before).Where(l => l.StartsWith("net ")))) + "\n  random=" + nm.IsRunRandomGame() + " table=" + nm.IsTableGameType()
                         + " checking=" + nm.IsGameChecking() + " timer=" + nm.GetTimerOfRandomGame() + " game=" + GlobalData.game_ss_type + "/" + GlobalData.game_ss_idnt;
                 }
-                return "error: no NetworkManager." + a1 + " taking these argument(s)";
+                return "error: no NetworkManager." + first + " taking these argument(s)";
             }
             default:
                 return "unknown command: " + cmd;
