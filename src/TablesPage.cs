@@ -118,9 +118,9 @@ public class TablesPage : MonoBehaviour {
 
 	void Start() {
 		if (_mManager == null) {
-			GameObject mManager = GameObject.FindGameObjectWithTag("MainManager");
-			if (mManager != null) {
-				_mManager = mManager.GetComponent<MainManager>();
+			GameObject goMainManager = GameObject.FindGameObjectWithTag("MainManager");
+			if (goMainManager != null) {
+				_mManager = goMainManager.GetComponent<MainManager>();
 			}
 		}
 		_tweenPos = imgTourn.GetComponent<TweenPosition>();
