@@ -330,9 +330,6 @@ public class TopPage : MonoBehaviour {
 		UIGrid grid = targ == 1 ? gridTop100 : gridTopMy;
 		UIScrollView sView = targ == 1 ? scrollTop100 : scrollTopMy;
 		List<Transform> gridRows = grid.GetAllChildList();
-
-		bool gridEmpty = gridRows.Count == 0;
-		
 		
 		int it = 0;
 
@@ -341,7 +338,7 @@ public class TopPage : MonoBehaviour {
 			// Existing rows are reused in child order and new ones are only added when the reply
 			// has more rows than the grid; extra old rows from a longer earlier reply are removed
 			// below.
-			Transform _item = (gridEmpty || it >= gridRows.Count) ?  AddItemToTops(grid, sView).transform :  gridRows[it];
+			Transform _item = it >= gridRows.Count ?  AddItemToTops(grid, sView).transform :  gridRows[it];
 			
 			// Each row is "place;id;name;avatar;level;progress;max", read by index 0 to 6; a row
 			// with fewer fields throws here or below.
